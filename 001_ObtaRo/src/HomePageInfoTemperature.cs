@@ -1,0 +1,120 @@
+using Xamarin.Forms;
+
+
+namespace ObtaRo
+{
+    public class HomePageInfoTemperature : HomePageInfoWidgetBase
+    {
+        LabelPlus Kelvin;
+        LabelPlus Celsius;
+        public HomePageInfoTemperature(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
+            : base(topContainer, textColour, headingFont, regularFont, deviceType)
+        {
+            SetTitle(SolteLin.i18n.Translate("preview.temperature.temperature"));
+            this.Body.IsVisible = false;
+
+            // Tablets keep the heading size for key labels; other devices use three quarters of
+            // it, e.g. 20 becomes 15.
+            Font smallFont = (AppGeneral.Instance.Device == AppGeneral.DeviceType.TABLET) ? headingFont : headingFont.WithSize(headingFont.FontSize * 0.75);
+            // Swatches are squares of twice the small font size, and labels share that height so
+            // their text centres on the swatch.
+            double height = smallFont.FontSize * 2;
+
+            //Key
+            var keyView = new RelativeLayout();
+            keyView.BackgroundColor = ElementWidget.ColourMatterStateSolid;
+            Children.Add(keyView,
+                SolteLin.RelativeConstraint.layout_alignLeft(Title),
+                SolteLin.RelativeConstraint.layout_below(Title, Indent()),
+                Constraint.Constant(height),
+                Constraint.Constant(height));
+
+            var labelKey = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.solid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelKey,
+                SolteLin.RelativeConstraint.layout_toRightOf(keyView, Indent()),
+                SolteLin.RelativeConstraint.layout_alignTop(keyView),
+                null,
+                Constraint.Constant(height));
+
+            var liquidKey = new RelativeLayout();
+            liquidKey.BackgroundColor = ElementWidget.ColourMatterStateLiquid;
+            Children.Add(liquidKey,
+                Constraint.RelativeToParent(parent => parent.Width / 2),
+                SolteLin.RelativeConstraint.layout_alignTop(keyView),
+                Constraint.Constant(height),
+                Constraint.Constant(height));
+
+            var labelKey2 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.liquid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelKey2,
+                SolteLin.RelativeConstraint.layout_toRightOf(liquidKey, Indent()),
+                SolteLin.RelativeConstraint.layout_alignTop(liquidKey),
+                null,
+                Constraint.Constant(height));
+
+            var gasKey = new RelativeLayout();
+            gasKey.BackgroundColor = ElementWidget.ColourMatterStateGas;
+            // Gas and unknown form a second row below the solid and liquid row, giving a two by
+            // two key.
+            Children.Add(gasKey,
+                SolteLin.RelativeConstraint.layout_alignLeft(keyView),
+                SolteLin.RelativeConstraint.layout_below(keyView, Indent()),
+                Constraint.Constant(height),
+                Constraint.Constant(height));
+
+            var labelKey3 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.gas"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelKey3,
+                SolteLin.RelativeConstraint.layout_toRightOf(gasKey, Indent()),
+                SolteLin.RelativeConstraint.layout_alignTop(gasKey),
+                null,
+                Constraint.Constant(height));
+
+            var unknownKey = new RelativeLayout();
+            unknownKey.BackgroundColor = ElementWidget.ColourMatterStateUnknown;
+            // This is placed below keyView rather than liquidKey; both rows line up only while
+            // every swatch has the same height.
+            Children.Add(unknownKey,
+                Constraint.RelativeToParent(parent => parent.Width / 2),
+                SolteLin.RelativeConstraint.layout_below(keyView, Indent()),
+                Constraint.Constant(height),
+                Constraint.Constant(height));
+
+            var labelKey4 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.unknown"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelKey4,
+                SolteLin.RelativeConstraint.layout_toRightOf(unknownKey, Indent()),
+                SolteLin.RelativeConstraint.layout_alignTop(unknownKey),
+                null,
+                Constraint.Constant(height));
+
+
+            Kelvin = new LabelPlus() { Text = "K", Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Center, YAlign = TextAlignment.Center, BackgroundColor = AppGeneral.HomeBackgroundGrey };
+            Children.Add(Kelvin,
+                SolteLin.RelativeConstraint.layout_alignLeft(Title),
+                SolteLin.RelativeConstraint.layout_below(gasKey, Indent()),
+                Constraint.RelativeToView(gasKey, (parent, sibling) => parent.Width / 2 - sibling.X - Indent()),
+                Constraint.RelativeToView(gasKey, (parent, sibling) => parent.Height - 2*Indent() - (sibling.Y + sibling.Height))
+            );
+
+            Celsius = new LabelPlus() { Text = "C", Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Center, YAlign = TextAlignment.Center, BackgroundColor = AppGeneral.HomeBackgroundGrey };
+            Children.Add(Celsius,
+                Constraint.RelativeToParent(parent => parent.Width / 2),
+                SolteLin.RelativeConstraint.layout_alignTop(Kelvin),
+                Constraint.RelativeToParent(parent => (parent.Width / 2) - Indent()),
+                SolteLin.RelativeConstraint.layout_match_height(Kelvin)
+            );
+        }
+
+        /// <summary>
+        /// The input is always Kelvin; the second box shows Fahrenheit or Celsius depending on the
+        /// user setting, while the Kelvin box always shows Kelvin.
+        /// </summary>
+        public void SetTemp(double temperatureInKelvin)
+        {
+            if (UserSettings.Instance.TempMode == UserSettings.TempModes.fahrenheit)
+                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToFahrenheit(temperatureInKelvin))) + SolteLin.i18n.Translate("menus.settings.fahrenheit");
+            else
+                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToCelsius(temperatureInKelvin))) + SolteLin.i18n.Translate("menus.settings.celsius");
+
+            Kelvin.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", temperatureInKelvin)) + SolteLin.i18n.Translate("menus.settings.kelvin");
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Xamarin.Forms;
+
+[assembly: Xamarin.Forms.Dependency(typeof(ObtaRo.Android.BaseUrl_Android))]
+
+namespace ObtaRo.Android
+{
+}
