@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using SolteLin;
+using GC_XamarinLib;
 
 namespace ObtaRo
 {

@@ -856,6 +856,9 @@ namespace ObtaRo
             }
             #endregion
         }
+        public interface IItem
+        {
+        }
         public interface ILabelItem : IItem
         {
             void SetBackColor(Color back);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GC_XamarinLib;
 using ObtaRo.DetailView;
-using ScrollViewPlus;
 using Xamarin.Forms;
 using static ObtaRo.AnalyticsHelper;
 using static ObtaRo.AppGeneral;
@@ -696,7 +695,7 @@ namespace ObtaRo
         /// right moves to the element to the left, like dragging the table under the fingers. Phone
         /// and tablet branches behave the same.
         /// </summary>
-        void ScrollDetected(ScrollViewPlus.ScrollViewPlus.TwoFinger direction) {
+        void ScrollDetected(ScrollViewPlus.TwoFinger direction) {
             
             if (SwipeEnabled)
             {
@@ -704,16 +703,16 @@ namespace ObtaRo
                 {
                     switch (direction)
                     {
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Up:
+                        case ScrollViewPlus.TwoFinger.Up:
                             HandleDownClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Down:
+                        case ScrollViewPlus.TwoFinger.Down:
                             HandleUpClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Right:
+                        case ScrollViewPlus.TwoFinger.Right:
                             HandleLeftClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Left:
+                        case ScrollViewPlus.TwoFinger.Left:
                             HandleRightClicked(this, new EventArgs());
                             break;
                     }
@@ -723,16 +722,16 @@ namespace ObtaRo
                 {
                     switch (direction)
                     {
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Up:
+                        case ScrollViewPlus.TwoFinger.Up:
                             HandleDownClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Down:
+                        case ScrollViewPlus.TwoFinger.Down:
                             HandleUpClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Right:
+                        case ScrollViewPlus.TwoFinger.Right:
                             HandleLeftClicked(this, new EventArgs());
                             break;
-                        case ScrollViewPlus.ScrollViewPlus.TwoFinger.Left:
+                        case ScrollViewPlus.TwoFinger.Left:
                             HandleRightClicked(this, new EventArgs());
                             break;
                     }

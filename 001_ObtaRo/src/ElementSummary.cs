@@ -406,7 +406,7 @@ namespace ObtaRo
             {
                 return block == filters.Setting.ToString();
             }
-            else if (filters.CurrentMode == Filters.Mode.Metal)
+            else if (filters.CurrentMode == Filters.Mode.Classification)
             {
                 Classification.Metal m = (Classification.Metal) filters.Setting;
                 if (m == Classification.Metal.Metal)
@@ -453,7 +453,7 @@ namespace ObtaRo
                 if (visibleWithFilters(filters))
                 {
                     bool metalloid = false;
-					if(filters.CurrentMode == Filters.Mode.Metal)
+					if(filters.CurrentMode == Filters.Mode.Classification)
 					{
 						if(property == "metalloid")
 						{
@@ -467,12 +467,12 @@ namespace ObtaRo
                 
                     if (trend.Field == null)
                     {
-                        CurrentMode = (metalloid ? RenderingMode.Metalloid : RenderingMode.Normal);
+                        CurrentMode = (metalloid ? RenderingMode.Metaloid : RenderingMode.Normal);
                     }
                     else
                     {
                         // Display a trend graph
-                        CurrentMode = (metalloid ? RenderingMode.MetalloidTrend : RenderingMode.Trend);
+                        CurrentMode = (metalloid ? RenderingMode.TrendMetaloid : RenderingMode.Trend);
                         TrendBgColor = Color.Default;
                         TrendFgColor = Color.White;
 
@@ -652,7 +652,7 @@ namespace ObtaRo
                     // plain year) is shown as unknown.
                     if (!string.IsNullOrWhiteSpace(discovery_date_description) && discovery_date.ToString() != discovery_date_description)
                     {
-                        presentation = SolteLin.i18n.Translate("general.unknown");
+                        presentation = GC_XamarinLib.i18n.Translate("general.unknown");
                     }
                     else
                     {
@@ -676,7 +676,7 @@ namespace ObtaRo
                 {
                     if (!string.IsNullOrWhiteSpace(discovery_date_description) && discovery_date.ToString() != discovery_date_description)
                     {
-                        presentation = SolteLin.i18n.Translate("general.unknown");
+                        presentation = GC_XamarinLib.i18n.Translate("general.unknown");
                     }
                     else
                     {
@@ -695,7 +695,7 @@ namespace ObtaRo
         {
             // empty lets a caller choose what is shown when there is no value; null means the
             // translated "unknown".
-            string unknown = (empty == null ? SolteLin.i18n.Translate("general.unknown") : empty);
+            string unknown = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
             // The TemperatureMode name, lower-cased, picks the column, so it must match one of c,
             // k or f.
             string temp = GetProperty<string>("melting_" + mode.ToString().ToLower() + "_pres");
@@ -705,7 +705,7 @@ namespace ObtaRo
                 // throw.
                 if (sublimes.ToLower() == "true")
                 {
-                    unknown = SolteLin.i18n.Translate("preview.sublimes") + temp;
+                    unknown = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
                 }
                 else
                 {
@@ -721,13 +721,13 @@ namespace ObtaRo
 
         public string Boiling(TemperatureMode mode, string empty = null, bool units = true)
         {
-            string unknown = (empty == null ? SolteLin.i18n.Translate("general.unknown") : empty);
+            string unknown = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
             string temp = GetProperty<string>("boiling_" + mode.ToString().ToLower() + "_pres");
             if (!string.IsNullOrEmpty(temp))
             {
                 if (sublimes.ToLower() == "true")
                 {
-                    unknown = SolteLin.i18n.Translate("preview.sublimes") + temp;
+                    unknown = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
                 }
                 else
                 {

@@ -1,5 +1,5 @@
 using Xamarin.Forms;
-using SolteLin;
+using GC_XamarinLib;
 
 namespace ObtaRo
 {

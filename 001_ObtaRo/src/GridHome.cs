@@ -1,5 +1,5 @@
 using System;
-using SolteLin;
+using GC_XamarinLib;
 using Xamarin.Forms;
 using System.Collections.Generic;
 

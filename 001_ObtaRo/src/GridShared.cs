@@ -108,4 +108,31 @@ namespace ObtaRo
             WidthRequest = total;
         }
     }
+
+    /// <summary>
+    /// The category labels of a HeaderInfo, one per consolidated index.
+    /// </summary>
+    public class ElementCategoryLabels
+    {
+        private readonly string[] labels;
+
+        public ElementCategoryLabels(params string[] labels)
+        {
+            this.labels = labels;
+        }
+
+        public string LabelSingle(int index)
+        {
+            return labels[index];
+        }
+    }
+
+    /// <summary>
+    /// The kinds of table and detail a HeaderInfo is for.
+    /// </summary>
+    public class PropertyDisplay
+    {
+        public enum DetailsType { }
+        public enum TableType { }
+    }
 }

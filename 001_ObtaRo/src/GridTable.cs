@@ -14,6 +14,9 @@ namespace ObtaRo
         public GridHome gridHome = null;
         public Color TextColour;
         public Font RegularFont;
+        // Widths that GridShared.cs's HeaderInfo shares out between the headings.
+        public static double RowWidth;
+        public static double HeaderElementWidth;
 
         //-----------------------------------------------------
         //	GridTable()

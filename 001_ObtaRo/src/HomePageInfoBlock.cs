@@ -8,7 +8,7 @@ namespace ObtaRo
         public HomePageInfoBlock(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-            SetTitle(SolteLin.i18n.Translate("factbox.block"));
+            SetTitle(GC_XamarinLib.i18n.Translate("factbox.block"));
         }
 
 		public void SetBlock(Blocks.Block block)

@@ -8,7 +8,7 @@ namespace ObtaRo
         public HomePageInfoGroup(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-            SetTitle(SolteLin.i18n.Translate("factbox.group"));
+            SetTitle(GC_XamarinLib.i18n.Translate("factbox.group"));
         }
 
 		public void SetGroup(int group)

@@ -8,7 +8,7 @@ namespace ObtaRo
         public HomePageInfoMetal(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-			SetTitle(SolteLin.i18n.Translate("preview.metal"));
+			SetTitle(GC_XamarinLib.i18n.Translate("preview.metal"));
 		}
 
 		public void SetMetal(Classification.Metal metal)
@@ -20,7 +20,7 @@ namespace ObtaRo
 				SetTitle(MetalHeadingData.Value.Title);
                 // The metalloid note is appended to every classification body, not only one type,
                 // followed by padding breaks.
-                Body.FormattedTextHtml = MetalHeadingData.Value.Body + "<br><br>" + SolteLin.i18n.Translate("preview.metalloid_text") + "<br> <br> <br> <br> <br>";
+                Body.FormattedTextHtml = MetalHeadingData.Value.Body + "<br><br>" + GC_XamarinLib.i18n.Translate("preview.metalloid_text") + "<br> <br> <br> <br> <br>";
                 this.ForceLayout();
 			}
 		}

@@ -8,7 +8,7 @@ namespace ObtaRo
         public HomePageInfoPeriods(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-            SetTitle(SolteLin.i18n.Translate("factbox.period"));
+            SetTitle(GC_XamarinLib.i18n.Translate("factbox.period"));
         }
 
 		public void SetPeriod(Classification.Period period)

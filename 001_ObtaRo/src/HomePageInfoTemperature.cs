@@ -10,12 +10,12 @@ namespace ObtaRo
         public HomePageInfoTemperature(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-            SetTitle(SolteLin.i18n.Translate("preview.temperature.temperature"));
+            SetTitle(GC_XamarinLib.i18n.Translate("preview.temperature.temperature"));
             this.Body.IsVisible = false;
 
             // Tablets keep the heading size for key labels; other devices use three quarters of
             // it, e.g. 20 becomes 15.
-            Font smallFont = (AppGeneral.Instance.Device == AppGeneral.DeviceType.TABLET) ? headingFont : headingFont.WithSize(headingFont.FontSize * 0.75);
+            Font smallFont = (AppGeneral.Instance.Device == AppGeneral.DeviceType.Tablet) ? headingFont : headingFont.WithSize(headingFont.FontSize * 0.75);
             // Swatches are squares of twice the small font size, and labels share that height so
             // their text centres on the swatch.
             double height = smallFont.FontSize * 2;
@@ -24,15 +24,15 @@ namespace ObtaRo
             var keyView = new RelativeLayout();
             keyView.BackgroundColor = ElementWidget.ColourMatterStateSolid;
             Children.Add(keyView,
-                SolteLin.RelativeConstraint.layout_alignLeft(Title),
-                SolteLin.RelativeConstraint.layout_below(Title, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignLeft(Title),
+                GC_XamarinLib.RelativeConstraint.layout_below(Title, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.solid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            var labelKey = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.solid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
             Children.Add(labelKey,
-                SolteLin.RelativeConstraint.layout_toRightOf(keyView, Indent()),
-                SolteLin.RelativeConstraint.layout_alignTop(keyView),
+                GC_XamarinLib.RelativeConstraint.layout_toRightOf(keyView, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(keyView),
                 null,
                 Constraint.Constant(height));
 
@@ -40,14 +40,14 @@ namespace ObtaRo
             liquidKey.BackgroundColor = ElementWidget.ColourMatterStateLiquid;
             Children.Add(liquidKey,
                 Constraint.RelativeToParent(parent => parent.Width / 2),
-                SolteLin.RelativeConstraint.layout_alignTop(keyView),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(keyView),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey2 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.liquid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            var labelKey2 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.liquid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
             Children.Add(labelKey2,
-                SolteLin.RelativeConstraint.layout_toRightOf(liquidKey, Indent()),
-                SolteLin.RelativeConstraint.layout_alignTop(liquidKey),
+                GC_XamarinLib.RelativeConstraint.layout_toRightOf(liquidKey, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(liquidKey),
                 null,
                 Constraint.Constant(height));
 
@@ -56,15 +56,15 @@ namespace ObtaRo
             // Gas and unknown form a second row below the solid and liquid row, giving a two by
             // two key.
             Children.Add(gasKey,
-                SolteLin.RelativeConstraint.layout_alignLeft(keyView),
-                SolteLin.RelativeConstraint.layout_below(keyView, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignLeft(keyView),
+                GC_XamarinLib.RelativeConstraint.layout_below(keyView, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey3 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.gas"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            var labelKey3 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.gas"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
             Children.Add(labelKey3,
-                SolteLin.RelativeConstraint.layout_toRightOf(gasKey, Indent()),
-                SolteLin.RelativeConstraint.layout_alignTop(gasKey),
+                GC_XamarinLib.RelativeConstraint.layout_toRightOf(gasKey, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(gasKey),
                 null,
                 Constraint.Constant(height));
 
@@ -74,22 +74,22 @@ namespace ObtaRo
             // every swatch has the same height.
             Children.Add(unknownKey,
                 Constraint.RelativeToParent(parent => parent.Width / 2),
-                SolteLin.RelativeConstraint.layout_below(keyView, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_below(keyView, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey4 = new LabelPlus() { Text = SolteLin.i18n.Translate("preview.temperature.unknown"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            var labelKey4 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.unknown"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
             Children.Add(labelKey4,
-                SolteLin.RelativeConstraint.layout_toRightOf(unknownKey, Indent()),
-                SolteLin.RelativeConstraint.layout_alignTop(unknownKey),
+                GC_XamarinLib.RelativeConstraint.layout_toRightOf(unknownKey, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(unknownKey),
                 null,
                 Constraint.Constant(height));
 
 
             Kelvin = new LabelPlus() { Text = "K", Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Center, YAlign = TextAlignment.Center, BackgroundColor = AppGeneral.HomeBackgroundGrey };
             Children.Add(Kelvin,
-                SolteLin.RelativeConstraint.layout_alignLeft(Title),
-                SolteLin.RelativeConstraint.layout_below(gasKey, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignLeft(Title),
+                GC_XamarinLib.RelativeConstraint.layout_below(gasKey, Indent()),
                 Constraint.RelativeToView(gasKey, (parent, sibling) => parent.Width / 2 - sibling.X - Indent()),
                 Constraint.RelativeToView(gasKey, (parent, sibling) => parent.Height - 2*Indent() - (sibling.Y + sibling.Height))
             );
@@ -97,9 +97,9 @@ namespace ObtaRo
             Celsius = new LabelPlus() { Text = "C", Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Center, YAlign = TextAlignment.Center, BackgroundColor = AppGeneral.HomeBackgroundGrey };
             Children.Add(Celsius,
                 Constraint.RelativeToParent(parent => parent.Width / 2),
-                SolteLin.RelativeConstraint.layout_alignTop(Kelvin),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(Kelvin),
                 Constraint.RelativeToParent(parent => (parent.Width / 2) - Indent()),
-                SolteLin.RelativeConstraint.layout_match_height(Kelvin)
+                GC_XamarinLib.RelativeConstraint.layout_match_height(Kelvin)
             );
         }
 
@@ -109,12 +109,12 @@ namespace ObtaRo
         /// </summary>
         public void SetTemp(double temperatureInKelvin)
         {
-            if (UserSettings.Instance.TempMode == UserSettings.TempModes.fahrenheit)
-                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToFahrenheit(temperatureInKelvin))) + SolteLin.i18n.Translate("menus.settings.fahrenheit");
+            if (UserSettings.Instance.TempMode == TemperatureMode.F)
+                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToFahrenheit(temperatureInKelvin))) + GC_XamarinLib.i18n.Translate("menus.settings.fahrenheit");
             else
-                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToCelsius(temperatureInKelvin))) + SolteLin.i18n.Translate("menus.settings.celsius");
+                Celsius.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", AppGeneral.KelvinToCelsius(temperatureInKelvin))) + GC_XamarinLib.i18n.Translate("menus.settings.celsius");
 
-            Kelvin.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", temperatureInKelvin)) + SolteLin.i18n.Translate("menus.settings.kelvin");
+            Kelvin.FormattedTextHtml = AppGeneral.negativeNumber(string.Format("{0:0}", temperatureInKelvin)) + GC_XamarinLib.i18n.Translate("menus.settings.kelvin");
         }
     }
 }

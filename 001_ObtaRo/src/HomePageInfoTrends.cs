@@ -8,7 +8,7 @@ namespace ObtaRo
         public HomePageInfoTrends(Layout topContainer, Color textColour, Font headingFont, Font regularFont, AppGeneral.DeviceType deviceType)
             : base(topContainer, textColour, headingFont, regularFont, deviceType)
         {
-            SetTitle(SolteLin.i18n.Translate("preview.trends"));
+            SetTitle(GC_XamarinLib.i18n.Translate("preview.trends"));
         }
 
 		public void SetTrend(Trends.Trend trend)

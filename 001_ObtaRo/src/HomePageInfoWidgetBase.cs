@@ -49,11 +49,11 @@ namespace ObtaRo{
 			// Title sits one indent from the top-left and spans the parent width less an indent on
 			// each side.
 			Children.Add(Title, Constraint.Constant(Indent()),Constraint.Constant(Indent()),
-				SolteLin.RelativeConstraint.layout_match_parent_width(Indent()*2));
+				GC_XamarinLib.RelativeConstraint.layout_match_parent_width(Indent()*2));
 			// Body starts under the title at the same left edge and width.
-			Children.Add(Body, SolteLin.RelativeConstraint.layout_alignLeft(Title), 
-				SolteLin.RelativeConstraint.layout_below(Title),
-				SolteLin.RelativeConstraint.layout_match_parent_width(Indent()*2));
+			Children.Add(Body, GC_XamarinLib.RelativeConstraint.layout_alignLeft(Title), 
+				GC_XamarinLib.RelativeConstraint.layout_below(Title),
+				GC_XamarinLib.RelativeConstraint.layout_match_parent_width(Indent()*2));
 		}
 
 		/// <summary>

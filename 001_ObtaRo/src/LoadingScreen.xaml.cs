@@ -35,7 +35,7 @@ namespace ObtaRo
 				return;
 			}
 
-			if (AppGeneral.Instance.Device == Devices.iPad)
+			if (AppGeneral.Instance.Device == AppGeneral.DeviceType.Tablet)
 			{
 				loadingImage.Source = "Default-Landscape@2x~ipad";
 				TopContainer.Children.Add (loadingImage, Constraint.Constant (0), Constraint.Constant (0),

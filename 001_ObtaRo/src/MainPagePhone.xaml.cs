@@ -278,7 +278,7 @@ namespace ObtaRo
 				FullScreenOverlays.IsVisible = true;
 
 				// Opens without animation so the welcome screen is present from the first frame.
-				welcomeMenu.Open (FullScreenOverlays, SlideInMenu.AnimationDirection.Right, forcedScreenWidth: 0, forcedBackgroundColor: false, animate: false, alpha: true);
+				welcomeMenu.Open (FullScreenOverlays, SlideInMenu.AnimationDirection.Right, padding: 0, whenClosedLeaveAlive: false, animated: false, hideBackground: true);
 
 				// When it's closed, switch off overlay and begin the tips
 				welcomeMenu.Closed += delegate { 
@@ -335,7 +335,7 @@ namespace ObtaRo
 
 			ReadyForMenuOpen();
 
-			FiltersMenu.Open(Overlays, SlideInMenu.AnimationDirection.Top, forcedScreenWidth: 0, forcedBackgroundColor: true, animate: AppGeneral.Instance.AnimationsOn, alpha: AppGeneral.Instance.AlphaOn);
+			FiltersMenu.Open(Overlays, SlideInMenu.AnimationDirection.Top, padding: 0, whenClosedLeaveAlive: true, animated: AppGeneral.Instance.AnimationsOn, hideBackground: AppGeneral.Instance.AlphaOn);
 			AnalyticsHelper.Instance.TrackItem ("Filters", AnalyticsHelper.AnalyticsType.ViewPage);
 		}
 
@@ -351,7 +351,7 @@ namespace ObtaRo
 
 			ReadyForMenuOpen();
 
-			nextMenu.Open (Overlays, SlideInMenu.AnimationDirection.Top, forcedScreenWidth: 0, forcedBackgroundColor: false, animate: AppGeneral.Instance.AnimationsOn, alpha: AppGeneral.Instance.AlphaOn);
+			nextMenu.Open (Overlays, SlideInMenu.AnimationDirection.Top, padding: 0, whenClosedLeaveAlive: false, animated: AppGeneral.Instance.AnimationsOn, hideBackground: AppGeneral.Instance.AlphaOn);
 			// CurrentMenu must be set so HandleSearchElementSelected can close this menu.
 			CurrentMenu = nextMenu;
 
@@ -373,7 +373,7 @@ namespace ObtaRo
 
 			ReadyForMenuOpen();
 
-			menu.Open(Overlays, SlideInMenu.AnimationDirection.Top, forcedScreenWidth: 0, forcedBackgroundColor: false, animate: AppGeneral.Instance.AnimationsOn, alpha: AppGeneral.Instance.AlphaOn);
+			menu.Open(Overlays, SlideInMenu.AnimationDirection.Top, padding: 0, whenClosedLeaveAlive: false, animated: AppGeneral.Instance.AnimationsOn, hideBackground: AppGeneral.Instance.AlphaOn);
 			CurrentMenu = menu;
 		}
 
@@ -384,7 +384,7 @@ namespace ObtaRo
 
 			ReadyForMenuOpen();
 
-			menu.Open(Overlays, SlideInMenu.AnimationDirection.Top, forcedScreenWidth: 0, forcedBackgroundColor: false, animate: AppGeneral.Instance.AnimationsOn, alpha: AppGeneral.Instance.AlphaOn);
+			menu.Open(Overlays, SlideInMenu.AnimationDirection.Top, padding: 0, whenClosedLeaveAlive: false, animated: AppGeneral.Instance.AnimationsOn, hideBackground: AppGeneral.Instance.AlphaOn);
 		}
 
 		/// <summary>

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using GC_XamarinLib.GTStructs;
 
 namespace ObtaRo
 {
@@ -342,7 +341,7 @@ namespace ObtaRo
                 // would still be marked complete.
                 overlay.PermitBackgroundClickClose = false;
                 FullScreenOverlays.IsVisible = true;
-                overlay.Open(FullScreenOverlays, SlideInMenu.AnimationDirection.Right, animate:false, onTablet:true);
+                overlay.Open(FullScreenOverlays, SlideInMenu.AnimationDirection.Right, animated: false, hideBackground: true);
                 overlay.Closed += () =>
                 {
                     // Marked complete only on close, so quitting mid-welcome shows it again on the
@@ -518,7 +517,7 @@ namespace ObtaRo
                 CurrentMenu.Closed += HandleMenuClosed;
 
                 Overlays.IsVisible = true;
-                CurrentMenu.Open(Overlays, SlideInMenu.AnimationDirection.Right, onTablet: true, animate:AppGeneral.Instance.AnimationsOn);                
+                CurrentMenu.Open(Overlays, SlideInMenu.AnimationDirection.Right, hideBackground: true, animated: AppGeneral.Instance.AnimationsOn);                
             }
             else
             {

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using SolteLin;
+using GC_XamarinLib;
 
 namespace ObtaRo
 {

@@ -1,4 +1,3 @@
-using AppGeneral;
 
 namespace ObtaRo{
 	/// <summary>

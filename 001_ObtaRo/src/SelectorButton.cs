@@ -90,7 +90,7 @@ namespace ObtaRo
         /// <param name="extraPadding">extra padding, not normally used since we get padding provided by default on most platform</param>
         /// <param name='action'>The action</param>
         /// <param name='AutoNetDisable'>If disable on no network then auto enable/disable</param>
-        public SelectorButton(string text, Color textColour, Font buttonFont, double extraPadding, Enum action, bool AutoNetDisable = false)
+        public SelectorButton(string text, Color textColour, Font buttonFont, double extraPadding, Enum action = null, bool AutoNetDisable = false)
         {
             ExtraPadding = extraPadding;
             Image = null;
@@ -106,7 +106,7 @@ namespace ObtaRo
         /// <param name='textColour'>The foreground colour to use when unselected</param>
         /// <param name='buttonFont'>The button font</param>
         /// <param name='action'>The action</param>
-        public SelectorButton(string text, Color textColour, Font buttonFont, Enum action, bool AutoNetDisable = false)
+        public SelectorButton(string text, Color textColour, Font buttonFont, Enum action = null, bool AutoNetDisable = false)
         {
             Image = null;
             Init(text, textColour, buttonFont, action, AutoNetDisable);
@@ -118,7 +118,7 @@ namespace ObtaRo
         /// <param name='image'>name of the image, appropriate for Android and Apple</param>
         /// <param name='buttonFontHeight'>The button font height</param>
         /// <param name='action'>The action</param>
-        public SelectorButton(string image, double buttonFontHeight, Enum action, bool AutoNetDisable = false)
+        public SelectorButton(string image, double buttonFontHeight, Enum action = null, bool AutoNetDisable = false)
         {
             Image = image;
             Font = Font.SystemFontOfSize(buttonFontHeight);

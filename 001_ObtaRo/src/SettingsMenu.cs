@@ -223,7 +223,7 @@ namespace ObtaRo
 
                 for (int i = 0; i <= NumberOfDisplayGroups; i++)
                 {
-                    setDisplayOption(i, buttonMode[i, (int)displayGroup.CurrentlySelectedButton.Action]);
+                    setDisplayOption(i, buttonMode[i, (int)(UserMode)displayGroup.CurrentlySelectedButton.Action]);
                 }
                 UpdateDisplayGroups();
 

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using SolteLin;
+using GC_XamarinLib;
 
 namespace ObtaRo
 {
@@ -127,7 +127,7 @@ namespace ObtaRo
 			}
 		}
 
-		public void Open(RelativeLayout top, AnimationDirection direction, double padding, bool whenClosedLeaveAlive = false, bool animated = true, bool hideBackground = true)
+		public void Open(RelativeLayout top, AnimationDirection direction, double padding = 0, bool whenClosedLeaveAlive = false, bool animated = true, bool hideBackground = true)
 		{
 
 			Direction = direction;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using ObtaRo.Classes;
 
 using Xamarin.Forms;
 
@@ -76,7 +75,7 @@ namespace ObtaRo
 			//the label
 			Title = new LabelPlus
 			{
-				Text = SolteLin.i18n.Translate("preview.temperature.temperature"),
+				Text = GC_XamarinLib.i18n.Translate("preview.temperature.temperature"),
 				Font = heading,
 				TextColor = textColour
 			};
@@ -93,7 +92,7 @@ namespace ObtaRo
 				Constraint.Constant(0),
 				Constraint.Constant(0),
 				Constraint.Constant(labelWidth),
-				SolteLin.RelativeConstraint.layout_match_parent_height()
+				GC_XamarinLib.RelativeConstraint.layout_match_parent_height()
 			);
 
 			UpperLabel = new LabelPlus
@@ -105,10 +104,10 @@ namespace ObtaRo
 				YAlign= TextAlignment.Center
 			};
 			Children.Add(UpperLabel,
-				SolteLin.RelativeConstraint.layout_align_parent_right(labelWidth),
+				GC_XamarinLib.RelativeConstraint.layout_align_parent_right(labelWidth),
 				Constraint.Constant(0),
 				Constraint.Constant(labelWidth),
-				SolteLin.RelativeConstraint.layout_match_parent_height()
+				GC_XamarinLib.RelativeConstraint.layout_match_parent_height()
 			);
 
 			if (Device.OS == TargetPlatform.iOS)
@@ -116,8 +115,8 @@ namespace ObtaRo
 				// The slider fills the space between the two edge labels: parent width minus both
 				// label widths minus 10 for the 5-unit gaps on each side.
 				Children.Add(TemperatureSlider,
-			             SolteLin.RelativeConstraint.layout_toRightOf(LowerLabel, 5),
-			             SolteLin.RelativeConstraint.layout_centerInParentHeight(SliderHeight),
+			             GC_XamarinLib.RelativeConstraint.layout_toRightOf(LowerLabel, 5),
+			             GC_XamarinLib.RelativeConstraint.layout_centerInParentHeight(SliderHeight),
 						 Constraint.RelativeToParent(parent => {return parent.Width - 10 - 2*(labelWidth);}),
 						 Constraint.Constant(SliderHeight)
 			            );
@@ -125,8 +124,8 @@ namespace ObtaRo
 			else
 			{
 				Children.Add(TemperatureSlider,
-			             SolteLin.RelativeConstraint.layout_toRightOf(LowerLabel, 5),
-			             SolteLin.RelativeConstraint.layout_centerInParentHeight(SliderHeight),
+			             GC_XamarinLib.RelativeConstraint.layout_toRightOf(LowerLabel, 5),
+			             GC_XamarinLib.RelativeConstraint.layout_centerInParentHeight(SliderHeight),
 						 Constraint.RelativeToParent(parent => {return parent.Width - 10 - 2*(labelWidth);})
 			            );
 			}
@@ -300,7 +299,7 @@ namespace ObtaRo
 			bool enable = true;
 			switch (Persona) {
 				case TempGroupHistory.Action.Temp:
-					Title.Text = SolteLin.i18n.Translate("preview.temperature.temperature");
+					Title.Text = GC_XamarinLib.i18n.Translate("preview.temperature.temperature");
 					// Range ends are kelvin 0 and 6000 converted into the current unit, so they
 					// follow the user's setting.
 					LowerLabel.Text = AppGeneral.negativeNumber((int)Math.Round(UserSettings.Instance.KelvinToCurrentMode(0))) + UserSettings.Instance.TempSymbol;
@@ -308,15 +307,15 @@ namespace ObtaRo
 					break;
 
 				case TempGroupHistory.Action.Groups:
-					Title.Text =SolteLin.i18n.Translate("factbox.group");
+					Title.Text =GC_XamarinLib.i18n.Translate("factbox.group");
 					LowerLabel.Text = "1";
 					UpperLabel.Text = "18";
 					break;
 
 				case TempGroupHistory.Action.History:
-					Title.Text = SolteLin.i18n.Translate("preview.discoveryDate");
+					Title.Text = GC_XamarinLib.i18n.Translate("preview.discoveryDate");
 					LowerLabel.Text = "AD0";
-					UpperLabel.Text =SolteLin.i18n.Translate("preview.today");
+					UpperLabel.Text =GC_XamarinLib.i18n.Translate("preview.today");
 					break;
 
 				default:

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using GC_XamarinLib;
+using SolteLin;
 using SQLite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -16,7 +16,7 @@ namespace ObtaRo
 		{
 			Label l1 = new LabelPlus
 			{
-				Text = SolteLin.i18n.Translate("preview.trends"),
+				Text = GC_XamarinLib.i18n.Translate("preview.trends"),
 				Font = headingFont,
 				TextColor = textColour
 			};
@@ -30,21 +30,21 @@ namespace ObtaRo
 			// rest of that row align to its top.
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b2 = new SelectorButton(Trends.TrendToString(Trends.Trend.atomic_radius), textColour, buttonFont, Trends.Trend.atomic_radius);
 			Children.Add(b2,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b1, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b1),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b1),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b3 = new SelectorButton(Trends.TrendToString(Trends.Trend.density), textColour, buttonFont, Trends.Trend.density);
 			Children.Add(b3,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b2, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b1),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b2, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b1),
 						 ButtonWidth()
 						 );
 
@@ -53,28 +53,28 @@ namespace ObtaRo
 			// horizontal gap between buttons.
 			Children.Add(b4,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_below(b1, 2),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b5 = new SelectorButton(Trends.TrendToString(Trends.Trend.melting_point), textColour, buttonFont, Trends.Trend.melting_point);
 			Children.Add(b5,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b4, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b4),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b4, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b4),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b6 = new SelectorButton(Trends.TrendToString(Trends.Trend.first_ionisation_energy), textColour, buttonFont, Trends.Trend.first_ionisation_energy);
 			Children.Add(b6,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b5, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b4),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b5, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b4),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b7 = new SelectorButton(Trends.TrendToString(Trends.Trend.relative_supply_risk), textColour, buttonFont, Trends.Trend.relative_supply_risk);
 			Children.Add(b7,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(b4, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_below(b4, 2),
 						 ButtonWidth()
 						 );
 
@@ -103,7 +103,7 @@ namespace ObtaRo
 		{
 			Label l1 = new LabelPlus
 			{
-				Text = SolteLin.i18n.Translate("preview.periods"),
+				Text = GC_XamarinLib.i18n.Translate("preview.periods"),
 				Font = headingFont,
 				TextColor = textColour
 			};
@@ -115,58 +115,58 @@ namespace ObtaRo
 			SelectorButton b1 = new SelectorButton("1", textColour, buttonFont, Classification.Period.Period1);
 			// The numeric labels alone would be read out as bare digits, so a spoken label pairs
 			// the translated word with the number.
-			b1.A11y = SolteLin.i18n.Translate("factbox.period") + " 1";
+			b1.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 1";
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b2 = new SelectorButton("2", textColour, buttonFont, Classification.Period.Period2);
-			b2.A11y = SolteLin.i18n.Translate("factbox.period") + " 2";
+			b2.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 2";
 			Children.Add(b2,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b1, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b1),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b1),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b3 = new SelectorButton("3", textColour, buttonFont, Classification.Period.Period3);
-			b3.A11y = SolteLin.i18n.Translate("factbox.period") + " 3";
+			b3.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 3";
 			Children.Add(b3,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b2, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b1),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b2, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b1),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b4 = new SelectorButton("4", textColour, buttonFont, Classification.Period.Period4);
-			b4.A11y = SolteLin.i18n.Translate("factbox.period") + " 4";
+			b4.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 4";
 			Children.Add(b4,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_below(b1, 2),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b5 = new SelectorButton("5", textColour, buttonFont, Classification.Period.Period5);
-			b5.A11y = SolteLin.i18n.Translate("factbox.period") + " 5";
+			b5.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 5";
 			Children.Add(b5,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b4, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b4),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b4, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b4),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b6 = new SelectorButton("6", textColour, buttonFont, Classification.Period.Period6);
-			b6.A11y = SolteLin.i18n.Translate("factbox.period") + " 6";
+			b6.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 6";
 			Children.Add(b6,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b5, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b4),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b5, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b4),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b7 = new SelectorButton("7", textColour, buttonFont, Classification.Period.Period7);
-			b7.A11y = SolteLin.i18n.Translate("factbox.period") + " 7";
+			b7.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 7";
 			Children.Add(b7,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(b4, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_below(b4, 2),
 						 ButtonWidth()
 						 );
 
@@ -174,15 +174,15 @@ namespace ObtaRo
 			// renaming the enum members changes the visible text.
 			SelectorButton b8 = new SelectorButton(Classification.Period.Lanthanides.ToString(), textColour, buttonFont, Classification.Period.Lanthanides);
 			Children.Add(b8,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b7, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b7),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b7, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b7),
 						 ButtonWidth()
 						 );
 
 			SelectorButton b9 = new SelectorButton(Classification.Period.Actinides.ToString(), textColour, buttonFont, Classification.Period.Actinides);
 			Children.Add(b9,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b8, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b7),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b8, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b7),
 						 ButtonWidth()
 						 );
 
@@ -216,7 +216,7 @@ namespace ObtaRo
 			hasMetalloids = metalloids;
 			Label l1 = new LabelPlus
 			{
-				Text = SolteLin.i18n.Translate("general.classification"),
+				Text = GC_XamarinLib.i18n.Translate("general.classification"),
 				Font = headingFont,
 				TextColor = textColour
 			};
@@ -225,19 +225,19 @@ namespace ObtaRo
 				Constraint.Constant(0)
 			);
 
-			SelectorButton b1 = new SelectorButton(SolteLin.i18n.Translate("preview.metal"), textColour, buttonFont, Classification.Metal.Metal);
+			SelectorButton b1 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.metal"), textColour, buttonFont, Classification.Metal.Metal);
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
 						 ButtonWidth()
 						 );
 
-			SelectorButton b2 = new SelectorButton(SolteLin.i18n.Translate("preview.nonmetal"), textColour, buttonFont, Classification.Metal.NonMetal);
+			SelectorButton b2 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.nonmetal"), textColour, buttonFont, Classification.Metal.NonMetal);
 			// Aligned below the heading rather than to the first button; both give the same row as
 			// long as the gap stays 5.
 			Children.Add(b2,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b1, 2),
-						 SolteLin.RelativeConstraint.layout_below(l1,5),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_below(l1,5),
 						 ButtonWidth()
 						 );
 
@@ -246,10 +246,10 @@ namespace ObtaRo
 				RadioGroup = new RadioGroup(true, b1, b2);
 			}
 			else {
-				SelectorButton b3 = new SelectorButton(SolteLin.i18n.Translate("preview.metalloids"), textColour, buttonFont, Classification.Metal.Metalloids);
+				SelectorButton b3 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.metalloids"), textColour, buttonFont, Classification.Metal.Metalloids);
 				Children.Add(b3,
-							 SolteLin.RelativeConstraint.layout_toRightOf(b2, 2),
-							 SolteLin.RelativeConstraint.layout_below(l1,5),
+							 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b2, 2),
+							 GC_XamarinLib.RelativeConstraint.layout_below(l1,5),
 							 ButtonWidth()
 							 );
 				RadioGroup = new RadioGroup(true, b1, b2, b3);
@@ -275,25 +275,25 @@ namespace ObtaRo
 		{
 			Label l1 = new LabelPlus
 			{
-				Text = SolteLin.i18n.Translate("preview.temperature.temperature") +" / "+ SolteLin.i18n.Translate("panel.history"),
+				Text = GC_XamarinLib.i18n.Translate("preview.temperature.temperature") +" / "+ GC_XamarinLib.i18n.Translate("panel.history"),
 				Font = headingFont,
 				TextColor = textColour
 			};
 			Children.Add(l1,Constraint.Constant(0),Constraint.Constant(0));
 
-			SelectorButton b1 = new SelectorButton(SolteLin.i18n.Translate("preview.temperature.temperature"), textColour, buttonFont, TempGroupHistory.Action.Temp);
+			SelectorButton b1 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.temperature.temperature"), textColour, buttonFont, TempGroupHistory.Action.Temp);
 			// Named b3 but placed second; it sits right of b1 with a 2-unit gap.
-			SelectorButton b3 = new SelectorButton(SolteLin.i18n.Translate("panel.history"), textColour, buttonFont, TempGroupHistory.Action.History);
+			SelectorButton b3 = new SelectorButton(GC_XamarinLib.i18n.Translate("panel.history"), textColour, buttonFont, TempGroupHistory.Action.History);
 
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 SolteLin.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
 						 ButtonWidth()
 						 );
 			
 			Children.Add(b3,
-						 SolteLin.RelativeConstraint.layout_toRightOf(b1, 2),
-						 SolteLin.RelativeConstraint.layout_alignTop(b1),
+						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b1, 2),
+						 GC_XamarinLib.RelativeConstraint.layout_alignTop(b1),
 						 ButtonWidth()
 						 );
 

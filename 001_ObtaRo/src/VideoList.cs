@@ -105,13 +105,13 @@ namespace ObtaRo
 					lastChild == null ? Constraint.Constant(0) : RelativeConstraint.layout_below(lastChild, AppGeneral.TopIndent),
 					Constraint.RelativeToParent(delegate(RelativeLayout parent)
 						{
-							return parent.Width * (AppGeneral.Instance.Device == Devices.iPad ? 0.85 : 0.75);
+							return parent.Width * (AppGeneral.Instance.Device == AppGeneral.DeviceType.Tablet ? 0.85 : 0.75);
 						}),
 					Constraint.RelativeToParent(delegate(RelativeLayout parent)
 						{
 							// The height is 0.6 of the width, so a 400-wide phone list gives 300
 							// by 180 tiles.
-							return parent.Width * (AppGeneral.Instance.Device == Devices.iPad ? 0.85 : 0.75) * 0.6;
+							return parent.Width * (AppGeneral.Instance.Device == AppGeneral.DeviceType.Tablet ? 0.85 : 0.75) * 0.6;
 						})
 				);
 				lastChild = video;

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using SolteLin;
 
 namespace GC_XamarinLib
 {

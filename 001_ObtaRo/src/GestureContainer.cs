@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ObtaRo
+{
+	/// <summary>
+	/// Holds the picture in PictureViewer.
+	/// </summary>
+	public class GestureContainer : ContentView
+	{
+	}
+}
