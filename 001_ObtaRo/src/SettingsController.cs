@@ -111,7 +111,7 @@ namespace ObtaRo
 				Year = (int)Math.Round (val);
 				SliderCacheHistory = (int)Math.Round (val);
 
-			} else if ((TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action == TempGroupHistory.Action.Groups) {
+			} else if ((TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action == TempGroupHistory.Action.Temp) {
 				mode = Mode.Temperature;
 				Temperature = (float)val;
 			}
@@ -226,7 +226,7 @@ namespace ObtaRo
 				mode = Mode.Normal;
 				// Only a temperature selection survives choosing a trend; a history selection is
 				// cleared.
-				if (SliderGroup.CurrentlySelectedButton != null && (TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action != TempGroupHistory.Action.Groups) {
+				if (SliderGroup.CurrentlySelectedButton != null && (TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action != TempGroupHistory.Action.Temp) {
 					SliderGroup.ClearSelection ();
 					SliderContainer.SetType (null);
 				} 
@@ -262,7 +262,7 @@ namespace ObtaRo
 					SliderContainer.CancelAndHideSlideValue ();
 					SliderContainer.Slider.ValueChanged += HandleSliderValueChanged;
 
-				} else if ((TempGroupHistory.Action)group.CurrentlySelectedButton.Action == TempGroupHistory.Action.Groups) {
+				} else if ((TempGroupHistory.Action)group.CurrentlySelectedButton.Action == TempGroupHistory.Action.Temp) {
 					TrendGroup.ClearSelection ();
 					mode = Mode.Temperature;
 					filters.Reset ();
@@ -289,7 +289,7 @@ namespace ObtaRo
 		{
 			// Expects a slider button to be selected. In temperature mode the value is in the
 			// user's unit and is stored in kelvin.
-			if ((TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action == TempGroupHistory.Action.Groups) {
+			if ((TempGroupHistory.Action)SliderGroup.CurrentlySelectedButton.Action == TempGroupHistory.Action.Temp) {
 				value = UserSettings.Instance.CurrentModeToKelvin (value);
 			}
 			// Values outside the slider's range are ignored without notifying clients.

@@ -134,7 +134,8 @@ namespace ObtaRo
         {
             JToken result = null;
 
-            string url = server + endpoint;
+            // OBTARO_SYNC_SERVER points the app at another sync server, such as a local one.
+            string url = (Environment.GetEnvironmentVariable("OBTARO_SYNC_SERVER") ?? server) + endpoint;
 
             String text = DependencyService.Get<IHttpDownload>().GetString(url);
 
