@@ -540,6 +540,8 @@ namespace ObtaRo
                         Image[] images = new Image[] { Image1, Image2 };
                         foreach (Image img in images)
                         {
+                            // A phone preview has no Image2.
+                            if (img == null) continue;
                             // Clearing and resetting the same source makes the Image reload it.
                             ImageSource source = img.Source;
                             img.Source = null;

@@ -3,6 +3,8 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxneZo.HttpDownload_Android))]
+
 namespace IxneZo
 {
 	public class HttpDownload_Android : SolteLin.IHttpDownload

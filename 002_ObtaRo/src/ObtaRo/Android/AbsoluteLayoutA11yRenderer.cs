@@ -6,6 +6,8 @@ using Android.Content;
 using ObtaRo;
 using System.ComponentModel;
 
+[assembly: ExportRenderer(typeof(ObtaRo.AbsoluteLayoutA11y), typeof(ObtaRo.Android.AbsoluteLayoutA11yRenderer))]
+
 namespace ObtaRo.Android
 {
 	/// <summary>

@@ -14,6 +14,9 @@ using Bugsnag;
 using Xamarin.Forms;
 
 using View = Android.Views.View;
+using RelativeLayout = Android.Widget.RelativeLayout;
+
+[assembly: ExportRenderer(typeof(ObtaRo.CustomTable), typeof(ObtaRo.Android.CustomTableAndroid))]
 
 namespace ObtaRo.Android
 {

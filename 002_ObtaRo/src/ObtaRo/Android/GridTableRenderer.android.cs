@@ -9,6 +9,8 @@ using Android.App;
 using Android.Graphics;
 using Android.Util;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ObtaRo.GridTable), typeof(ObtaRo.Android.GridTableRenderer))]
+
 namespace ObtaRo.Android
 {
     /// <summary>
@@ -56,7 +58,7 @@ namespace ObtaRo.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.View> e)
         {
             base.OnElementChanged(e);
-            Mobile.CodeTable.TablesV2.GridTable element = (Mobile.CodeTable.TablesV2.GridTable)e.NewElement;
+            ObtaRo.GridTable element = (ObtaRo.GridTable)e.NewElement;
 
             if (element != null)
             {
@@ -179,7 +181,7 @@ namespace ObtaRo.Android
                 // Check there was one. (Should be always). Then get it to redraw.
                 if (v != null)
                 {
-                    Mobile.CodeTable.TablesV2.GridTable element = (Mobile.CodeTable.TablesV2.GridTable)Element;
+                    ObtaRo.GridTable element = (ObtaRo.GridTable)Element;
                     // UpdateContents adds one back to the row itself, so it gets the zero-based
                     // position here.
                     v.UpdateContents(row, element, MainAdapter);
@@ -194,7 +196,7 @@ namespace ObtaRo.Android
         /// </summary>
         private void RefreshTable()
         {
-            Mobile.CodeTable.TablesV2.GridTable element = (Mobile.CodeTable.TablesV2.GridTable)Element;
+            ObtaRo.GridTable element = (ObtaRo.GridTable)Element;
 
             // When the heading or number of columns changes, column widths might change.
             MainAdapter.ClearColumnWidthCache();
@@ -218,7 +220,7 @@ namespace ObtaRo.Android
                         // The column is visible and should have its visibility set.
                         container.Visibility = ViewStates.Visible;
 
-                        Renderers.LabelPlusRenderer.formatHTML(element.Data.HeadingForColumn(index), tv);
+                        LabelPlusRenderer.formatHTML(element.Data.HeadingForColumn(index), tv);
 
                         // The ScrollView objects that contain the columns are horizontal, LinearLayout
                         // holds them in a row. Their width can therefore be changed, without affecting any of the
@@ -235,11 +237,11 @@ namespace ObtaRo.Android
                         {
                             // Only the sorted column shows its direction. Every other column shows
                             // the neutral up/down icon.
-                            upDown.SetImageResource(element.Data.SortAscending ? Resource.Drawable.Ic_up_circle_24px : Resource.Drawable.Ic_down_circle_24px);
+                            upDown.SetImageResource(element.Data.SortAscending ? Resource.Drawable.sortUp : Resource.Drawable.sortDown);
                         }
                         else
                         {
-                            upDown.SetImageResource(Resource.Drawable.Ic_up_down);
+                            upDown.SetImageResource(Resource.Drawable.sortUpDown);
                         }
                     }
                     else
@@ -281,7 +283,7 @@ namespace ObtaRo.Android
         {
             private Typeface TorratiaFont = null;
 
-            public MainTableRow(Context ctxt, bool isHeadingRow, int maxNumberOfColumns, Mobile.CodeTable.TablesV2.GridTable element) : base(ctxt)
+            public MainTableRow(Context ctxt, bool isHeadingRow, int maxNumberOfColumns, ObtaRo.GridTable element) : base(ctxt)
             {
                 // The row itself.
                 LinearLayout.LayoutParams layoutParams_mainRow
@@ -357,7 +359,7 @@ namespace ObtaRo.Android
             /// <param name="row">The row being drawn or redrawn. This is zero-based</param>
             /// <param name="element">Need to provide a reference to the data so that the colour coding methods can be evaluated.</param>
             /// <param name="adapter">Use this to obtain the column widths.</param>
-            public void UpdateContents(int row, Mobile.CodeTable.TablesV2.GridTable element, Adapter_mainTable adapter)
+            public void UpdateContents(int row, ObtaRo.GridTable element, Adapter_mainTable adapter)
             {
                 // Need the 'actual' row number rather than the list row number
                 row++;
@@ -393,7 +395,7 @@ namespace ObtaRo.Android
                         // The column is visible and should have its visibility set.
                         container.Visibility = ViewStates.Visible;
 
-                        Renderers.LabelPlusRenderer.formatHTML(element.Data.ValueFor(row, column), tv);
+                        LabelPlusRenderer.formatHTML(element.Data.ValueFor(row, column), tv);
 
                         // The ScrollView objects that contain the columns are horizontal, LinearLayout
                         // holds them in a row. Their width can therefore be changed, without affecting any of the
@@ -409,7 +411,7 @@ namespace ObtaRo.Android
                         {
                             // Converts back to a zero-based index for ActiveElements, so row 1
                             // reads ActiveElements[0].
-                            container.SetBackgroundColor(Mobile.CodeTable.ElementWidget.ElementWidgetColours.getNormalElementNumberBackgroundColour(element.Data.ActiveElements[row - 1].atomic_number).ToAndroid());
+                            container.SetBackgroundColor(ObtaRo.ElementWidget.ElementWidgetColours.getNormalElementNumberBackgroundColour(element.Data.ActiveElements[row - 1].atomic_number).ToAndroid());
                         }
                     }
                     else
@@ -453,7 +455,7 @@ namespace ObtaRo.Android
             /// Creates a cell which consists of a TextView, surrounged by a RelativeLayout.
             /// The whole thing is clickable.
             /// </summary>
-            private RelativeLayout CreateCell(Context ctxt, int column, bool isHeadingRow, Mobile.CodeTable.TablesV2.GridTable element)
+            private RelativeLayout CreateCell(Context ctxt, int column, bool isHeadingRow, ObtaRo.GridTable element)
             {
                 // Create a RelativeLayout to place the text into.
                 RelativeLayout container = new RelativeLayout(ctxt);
@@ -522,7 +524,7 @@ namespace ObtaRo.Android
                 if (isHeadingRow)
                 {
                     imageView_upDown = new global::Android.Widget.ImageView(ctxt);
-                    imageView_upDown.SetImageResource(Resource.Drawable.Ic_up_down);
+                    imageView_upDown.SetImageResource(Resource.Drawable.sortUpDown);
                     imageView_upDown.SetScaleType(ImageView.ScaleType.FitCenter);
                     imageView_upDown.Id = ID_upDown + column;
 
@@ -595,7 +597,7 @@ namespace ObtaRo.Android
             // As given to me by the calling code.
             private Context Ctxt;
             private ListView ParentListView;
-            private Mobile.CodeTable.TablesV2.GridTable Element;
+            private ObtaRo.GridTable Element;
             private int MaxNumberOfColumns;
 
             private Dictionary<int, int> ColumnWidthCache = new Dictionary<int, int>();
@@ -609,7 +611,7 @@ namespace ObtaRo.Android
             private int? MostRecentScroll = null;
 
             public Adapter_mainTable(Context context, ListView parentListView,
-                Mobile.CodeTable.TablesV2.GridTable element, int maxNumberOfColumns)
+                ObtaRo.GridTable element, int maxNumberOfColumns)
             {
                 Ctxt = context;
                 ParentListView = parentListView;
@@ -757,7 +759,7 @@ namespace ObtaRo.Android
             /// Calculates the smallest width the column can be for the heading.
             /// It caches the results.
             /// </summary>
-            public int WidthForColumn(int column, TextView tv, Mobile.CodeTable.TablesV2.GridTable element)
+            public int WidthForColumn(int column, TextView tv, ObtaRo.GridTable element)
             {
 
                 int answer;

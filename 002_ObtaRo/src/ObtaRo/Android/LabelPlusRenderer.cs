@@ -6,19 +6,17 @@ using Android.Graphics;
 using Android.Text;
 using Android.Text.Style;
 using Android.Text.Method;
-using Android.Text.Util;
 using Java.Lang;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Media;
-using Java.Net;
 using Android.Util;
 using Android.Webkit;
 using Android.Widget;
 using Android.Views;
 using Android.Graphics.Drawables;
 
-[assembly: ExportRenderer(typeof(ObtaRo.Android.LabelPlus),               typeof(ObtaRo.Android.LabelPlusRenderer))]
+[assembly: ExportRenderer(typeof(ObtaRo.LabelPlus),               typeof(ObtaRo.Android.LabelPlusRenderer))]
 
 namespace ObtaRo.Android
 {
@@ -389,7 +387,7 @@ namespace ObtaRo.Android
             {
                 while (labelPlus.delayedLinks.Count > 0)
                 {
-                    System.Action action = labelPlus.delayedLinks.Dequeue();
+                    LabelPlus.LinkDelay action = labelPlus.delayedLinks.Dequeue();
 
                     action();
                 }

@@ -38,7 +38,7 @@ namespace ObtaRo.Android
 			TheMainActivity = this;
 			base.OnCreate (bundle);
 
-			SolteLin.i18n.Initialise(new IxneZo.i18nHelperAndroid(this), "lang_", SolteLin.i18n.Format.Android, "enGB");
+			GC_XamarinLib.i18n.Initialise(new IxneZo.i18nHelperAndroid(this), "lang_", GC_XamarinLib.i18n.Format.JSON, "enGB");
 
 			List<Setting> settings = new List<Setting> ();
 

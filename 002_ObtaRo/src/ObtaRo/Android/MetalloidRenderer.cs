@@ -20,6 +20,8 @@ using Android.Graphics.Drawables;
 using Android.Net;
 using IxneZo;
 
+[assembly: ExportRenderer(typeof(ObtaRo.Metalloid), typeof(ObtaRo.Android.MetalloidRenderer))]
+
 namespace ObtaRo.Android
 {
 	/// <summary>

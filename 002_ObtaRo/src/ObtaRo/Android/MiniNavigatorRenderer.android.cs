@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using Android.Views;
 using Android.Util;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ObtaRo.MiniNavigator), typeof(ObtaRo.Android.MiniNavigatorRenderer))]
+
 namespace ObtaRo.Android
 {
     /// <summary>

@@ -9,6 +9,8 @@ using ALayoutChangeEventArgs = Android.Views.View.LayoutChangeEventArgs;
 using Android.Util;
 using Java.Lang;
 
+[assembly: ExportRenderer(typeof(ObtaRo.PeriodicTable), typeof(ObtaRo.Android.PeriodicTableRenderer))]
+
 namespace ObtaRo.Android
 {
     public class PeriodicTableRenderer : VisualElementRenderer<AbsoluteLayout>

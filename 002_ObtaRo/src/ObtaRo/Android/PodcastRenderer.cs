@@ -21,6 +21,8 @@ using System.IO;
 using Android.Net;
 using IxneZo;
 
+[assembly: ExportRenderer(typeof(ObtaRo.Podcast), typeof(ObtaRo.Android.PodcastRenderer))]
+
 namespace ObtaRo.Android
 {
     /// <summary>
@@ -57,13 +59,14 @@ namespace ObtaRo.Android
         /// </summary>
         private const int CrazyTimeValue = 86400000;
 
-        private enum ViewIds
+        internal enum ViewIds
         {
             AudioPlayerPlayPause = 10,
             AudioPlayerProgress = 11,
             AudioPlayerSpinner = 12,
             AudioPlayerCurrentTime = 13,
             AudioPlayerDuration = 14,
+            VideoThumbnail = 15,
         }
 
         private Handler CallProgress;
@@ -91,7 +94,7 @@ namespace ObtaRo.Android
                 AudioPlayerPlayPause = new global::Android.Widget.ImageButton(Context);
                 AudioPlayerPlayPause.SetBackgroundColor(Xamarin.Forms.Color.Transparent.ToAndroid());
                 AudioPlayerPlayPause.Id = (int)ViewIds.AudioPlayerPlayPause;
-                AudioPlayerPlayPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.play2));
+                AudioPlayerPlayPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.play));
                 AudioPlayerPlayPause.SetScaleType(ImageView.ScaleType.FitCenter);
                 AudioPlayerPlayPause.SetMinimumWidth(0);
                 AudioPlayerPlayPause.SetMinimumHeight(0);
@@ -382,7 +385,7 @@ namespace ObtaRo.Android
                 try
                 {
                     Player.Pause();
-                    AnalyticsHelper.Instance.TrackItem("Pause", AnalyticsHelper.AnalyticsType.AT_DIC_GSE, true);
+                    AnalyticsHelper.Instance.TrackItem("Pause", AnalyticsHelper.AnalyticsType.Event, true);
                 }
                 catch
                 {
@@ -397,7 +400,7 @@ namespace ObtaRo.Android
                 try
                 {
                     Player.Start();
-                    AnalyticsHelper.Instance.TrackItem("Resume/Play", AnalyticsHelper.AnalyticsType.AT_DIC_GSE, true);
+                    AnalyticsHelper.Instance.TrackItem("Resume/Play", AnalyticsHelper.AnalyticsType.Event, true);
                 }
                 catch
                 {
@@ -481,11 +484,11 @@ namespace ObtaRo.Android
                 // Change play/pause icon states
                 if (IsPlaying())
                 {
-                    playPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.pause2));
+                    playPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.pause));
                 }
                 else
                 {
-                    playPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.play2));
+                    playPause.SetImageDrawable(Context.Resources.GetDrawable(global::ObtaRo.Android.Resource.Drawable.play));
                 }
 
                 playPause.SetBackgroundColor(Xamarin.Forms.Color.Transparent.ToAndroid());

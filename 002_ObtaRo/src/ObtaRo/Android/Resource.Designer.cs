@@ -1573,6 +1573,11 @@ namespace ObtaRo.Android {
 			
 			public const int tooltip_frame_light = 2131165972;
 		}
+		
+		public partial class Raw {
+			
+			public const int element_database = 2131886080;
+		}
 	}
 }
 #pragma warning restore 1591

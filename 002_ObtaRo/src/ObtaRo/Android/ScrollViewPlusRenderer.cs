@@ -4,16 +4,12 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Content;
-using Java.Interop;
-using Java.Sql;
-using Android.Animation;
 using Math = System.Math;
-using Java.Util;
 using System.ComponentModel;
 using Android.Widget;
 using AndroidX.Core.Widget;
 
-[assembly: ExportRenderer(typeof(ObtaRo.Android.ScrollViewPlus), typeof(ObtaRo.Android.ScrollViewPlusRenderer))]
+[assembly: ExportRenderer(typeof(ObtaRo.ScrollViewPlus), typeof(ObtaRo.Android.ScrollViewPlusRenderer))]
 
 namespace ObtaRo.Android
 {

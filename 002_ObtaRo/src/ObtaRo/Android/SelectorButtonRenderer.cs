@@ -12,6 +12,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Widget.Button;
 
+[assembly: ExportRenderer(typeof(ObtaRo.SelectorButton), typeof(ObtaRo.Android.SelectorButtonRenderer))]
+
 namespace ObtaRo.Android
 {
     public class SelectorButtonRenderer : ButtonRenderer

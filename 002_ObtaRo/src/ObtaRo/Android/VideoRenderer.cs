@@ -19,6 +19,9 @@ using Android.Graphics.Drawables;
 //Specific for Android
 using Android.Net;
 using IxneZo;
+using ViewIds = ObtaRo.Android.PodcastRenderer.ViewIds;
+
+[assembly: ExportRenderer(typeof(ObtaRo.Video), typeof(ObtaRo.Android.VideoRenderer))]
 
 namespace ObtaRo.Android
 {

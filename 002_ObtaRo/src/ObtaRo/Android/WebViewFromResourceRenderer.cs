@@ -1,9 +1,10 @@
 using Android.Content;
 using Android.Webkit;
 using Xamarin.Forms.Platform.Android;
-using Java.Net;
 using ObtaRo;
 using System.IO;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ObtaRo.WebViewFromResource), typeof(ObtaRo.Android.WebViewFromResourceRenderer))]
 
 namespace ObtaRo.Android
 {
