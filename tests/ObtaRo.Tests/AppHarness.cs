@@ -129,6 +129,58 @@ namespace ObtaRo.Tests
 			return e is Page;
 		}
 
+		/// <summary>Runs the loop for span of the stand-in's clock (timers due on the way run).</summary>
+		public void Wait (double milliseconds = 100) => Loop.Advance (TimeSpan.FromMilliseconds (milliseconds));
+
+		/// <summary>Runs the loop in real time until done() holds (for work the app awaits with Task.Delay).</summary>
+		public bool WaitUntil (Func<bool> done, double seconds = 10) => Loop.RunUntil (done, TimeSpan.FromSeconds (seconds));
+
+		/// <summary>The shown views of type T that match.</summary>
+		public IEnumerable<T> Showing<T> (Func<T, bool> match = null) where T : Element =>
+			Page.Descendants ().OfType<T> ().Where (v => Shows (v) && (match == null || match (v)));
+
+		/// <summary>The shown button with this text (or accessibility label for image buttons).</summary>
+		public SelectorButton ButtonCalled (string text) =>
+			Showing<SelectorButton> (b => b.Text == text || b.A11y == text).First ();
+
+		/// <summary>A user's click on a button, then the loop runs what it posted.</summary>
+		public void Click (Button button)
+		{
+			((IButtonController)button).SendClicked ();
+			Wait ();
+		}
+
+		/// <summary>A user's tap on a view with a tap gesture.</summary>
+		public void Tap (View view)
+		{
+			foreach (var g in view.GestureRecognizers.OfType<TapGestureRecognizer> ().ToList ())
+				g.SendTapped (view);
+			Wait ();
+		}
+
+		/// <summary>A finger down and up on an element's tile, sent to the periodic table's renderer.</summary>
+		public void TouchTile (int atomicNumber, bool doubleTap = false)
+		{
+			var table = Page.Descendants ().OfType<PeriodicTable> ().Single ();
+			var tile = table.Children.OfType<ElementWidget> ().Single (w => w.GetElement ().atomic_number == atomicNumber);
+			var renderer = (Xamarin.Forms.Platform.Android.VisualElementRenderer<AbsoluteLayout>)Xamarin.Forms.Platform.Android.Platform.GetRenderer (table);
+			float scale = Host.Dpi / 160f;
+			float x = (float)tile.Bounds.Center.X * scale, y = (float)tile.Bounds.Center.Y * scale;
+			for (int i = 0; i < (doubleTap ? 2 : 1); i++) {
+				renderer.OnTouchEvent (global::Android.Views.MotionEvent.Obtain (0, 0, global::Android.Views.MotionEventActions.Down, x, y, 0));
+				renderer.OnTouchEvent (global::Android.Views.MotionEvent.Obtain (0, 0, global::Android.Views.MotionEventActions.Up, x, y, 0));
+				Wait (50);
+			}
+			Wait ();
+		}
+
+		/// <summary>Android's back button.</summary>
+		public void Back ()
+		{
+			Activity.OnBackPressed ();
+			Wait ();
+		}
+
 		public void Dispose ()
 		{
 			try {
