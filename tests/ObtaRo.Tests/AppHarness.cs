@@ -115,6 +115,8 @@ namespace ObtaRo.Tests
 				}
 			}
 			typeof (GC_XamarinLib.i18n).GetField ("isInitialised", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, false);
+			// Headings loads on first use, while its cache is null.
+			typeof (Headings).GetField ("headings", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 		}
 
 		/// <summary>Every visual element on the page (and in its overlays).</summary>
@@ -143,18 +145,18 @@ namespace ObtaRo.Tests
 		public SelectorButton ButtonCalled (string text) =>
 			Showing<SelectorButton> (b => b.Text == text || b.A11y == text).First ();
 
-		/// <summary>A user's click on a button, then the loop runs what it posted.</summary>
+		/// <summary>A user's click on a button, delivered on the UI thread as a device does; then the loop runs what it posted.</summary>
 		public void Click (Button button)
 		{
-			((IButtonController)button).SendClicked ();
+			Loop.Post (() => ((IButtonController)button).SendClicked ());
 			Wait ();
 		}
 
-		/// <summary>A user's tap on a view with a tap gesture.</summary>
+		/// <summary>A user's tap on a view with a tap gesture, on the UI thread.</summary>
 		public void Tap (View view)
 		{
 			foreach (var g in view.GestureRecognizers.OfType<TapGestureRecognizer> ().ToList ())
-				g.SendTapped (view);
+				Loop.Post (() => g.SendTapped (view));
 			Wait ();
 		}
 

@@ -12,16 +12,6 @@ namespace ObtaRo.Tests
 	{
 		static readonly Color Off = Color.FromHex ("222222");
 
-		/// <summary>
-		/// Starts the app as AppHarness does, with Headings' cache unloaded as in a new process (the
-		/// harness empties the dictionary, which Headings takes for loaded).
-		/// </summary>
-		static AppHarness Start (string device)
-		{
-			typeof (Headings).GetField ("headings", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
-			return AppHarness.Start (device);
-		}
-
 		/// <summary>Clicks the button with this text or label; on the phone the Filters menu is opened first.</summary>
 		static void Choose (AppHarness app, string text)
 		{
@@ -29,14 +19,6 @@ namespace ObtaRo.Tests
 				app.Click (app.ButtonCalled ("Filters"));
 			app.Click (app.ButtonCalled (text));
 			app.Wait (1000);
-		}
-
-		/// <summary>A click delivered on the UI thread, as a device does (the tablet's + and − schedule their step on its context).</summary>
-		static void ClickOnUiThread (AppHarness app, string text)
-		{
-			var button = app.ButtonCalled (text);
-			AppHarness.Loop.Post (() => ((IButtonController)button).SendClicked ());
-			app.Wait ();
 		}
 
 		static ElementWidget Tile (AppHarness app, int z) => app.Elements.OfType<ElementWidget> ().Single (w => w.AtomicNumber == z);
@@ -58,7 +40,7 @@ namespace ObtaRo.Tests
 		[InlineData ("phone")]
 		public void J11_ClassificationAndPeriodFiltersDarkenTheOthersAndShowTheHeading (string device)
 		{
-			using (var app = Start (device)) {
+			using (var app = AppHarness.Start (device)) {
 				Choose (app, "Non-metals");
 				Assert.Equal (Off, Symbol (app, 11));
 				Assert.NotEqual (Off, Symbol (app, 6));
@@ -77,7 +59,7 @@ namespace ObtaRo.Tests
 		[InlineData ("phone")]
 		public void J12_ATrendFillsTilesByValueOverTheMaximum (string device)
 		{
-			using (var app = Start (device)) {
+			using (var app = AppHarness.Start (device)) {
 				Choose (app, "Density");
 				Assert.Equal (1, Fill (app, 76), 2);
 				Assert.Equal (7.874 / 22.59, Fill (app, 26), 2);
@@ -100,7 +82,7 @@ namespace ObtaRo.Tests
 		[InlineData ("phone", TemperatureMode.C, "–273°C", "20°C")]
 		public void J13_TemperatureShowsStatesOfMatterWithTheSliderInTheChosenUnit (string device, TemperatureMode unit, string lowest, string room)
 		{
-			using (var app = Start (device)) {
+			using (var app = AppHarness.Start (device)) {
 				UserSettings.Instance.TempMode = unit;
 				Choose (app, "Temperature");
 				var slider = app.Showing<SliderControl> ().Single ();
@@ -125,7 +107,7 @@ namespace ObtaRo.Tests
 		[Fact]
 		public void J14_HistoryMarksTheElementsDiscoveredByTheYear ()
 		{
-			using (var app = Start ("tablet")) {
+			using (var app = AppHarness.Start ("tablet")) {
 				Choose (app, "History");
 				app.Showing<SliderControl> ().Single ().Slider.Value = 1800;
 				app.Wait ();
@@ -141,13 +123,13 @@ namespace ObtaRo.Tests
 		[InlineData ("phone")]
 		public void J15_PlusAndMinusStepTheSlider (string device)
 		{
-			using (var app = Start (device)) {
+			using (var app = AppHarness.Start (device)) {
 				Choose (app, "Temperature");
-				ClickOnUiThread (app, "+");
+				app.Click (app.ButtonCalled ("+"));
 				Assert.True (app.WaitUntil (() => Info (app).Contains ("21°C")), Info (app));
-				ClickOnUiThread (app, "−");
+				app.Click (app.ButtonCalled ("−"));
 				Assert.True (app.WaitUntil (() => Info (app).Contains ("20°C")), Info (app));
-				ClickOnUiThread (app, "−");
+				app.Click (app.ButtonCalled ("−"));
 				Assert.True (app.WaitUntil (() => Info (app).Contains ("19°C")), Info (app));
 				Assert.Empty (AppHarness.Loop.Errors);
 			}
@@ -158,7 +140,7 @@ namespace ObtaRo.Tests
 		[InlineData ("phone")]
 		public void J16_ClearAllAndHomeResetFiltersModeAndTrend (string device)
 		{
-			using (var app = Start (device)) {
+			using (var app = AppHarness.Start (device)) {
 				var ironColour = Symbol (app, 26);
 				Choose (app, "Density");
 				Choose (app, "Period 2");
@@ -183,7 +165,7 @@ namespace ObtaRo.Tests
 		[Fact]
 		public void FiltersLimitTheTrendMaximumAndTheVisibleElements ()
 		{
-			using (var app = Start ("tablet")) {
+			using (var app = AppHarness.Start ("tablet")) {
 				// The filter's SQL picks the maximum among the chosen elements: each one here is
 				// below osmium, the densest of all.
 				Choose (app, "Density");
@@ -216,7 +198,7 @@ namespace ObtaRo.Tests
 		[Fact]
 		public void StatesOfMatterHistoryAndTheSliderUnits ()
 		{
-			using (var app = Start ("tablet")) {
+			using (var app = AppHarness.Start ("tablet")) {
 				var s = AppGeneral.ElementSummaries;
 				var settings = SettingsController.Instance ();
 				Func<int, double, ElementSummary.State> state = (z, kelvin) => {

@@ -232,6 +232,8 @@ namespace ObtaRo.Tests
 					Assert.Equal (server.Address + "/element7_image_state_url_3_1_f.jpg", Db<string> ("SELECT image_state_url FROM elements WHERE atomic_number = 8"));
 					Assert.Equal (3, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 8"));
 					Assert.Equal (1, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 1"));
+					// The index's last entries (headings, s3file) are processed a second apart: let them finish.
+					app.WaitUntil (() => false, 2.5);
 				}
 			} finally {
 				Environment.SetEnvironmentVariable ("OBTARO_SYNC_SERVER", null);
