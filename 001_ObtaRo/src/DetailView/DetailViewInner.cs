@@ -1265,9 +1265,9 @@ namespace ObtaRo.DetailView
             // are never checked here.
             if (supply_data.Count > 0 && !supply_data[0].Empty)
             {
-                // At Intermediate or Off only scarcity counts. Advanced accepts any of the listed
-                // fields. Any other mode falls through and returns false.
-                if (UserSettings.Instance.Supply == UserMode.Intermediate || UserSettings.Instance.Supply == UserMode.Off)
+                // At Intermediate or Introductory only scarcity counts. Advanced accepts any of the
+                // listed fields.
+                if (UserSettings.Instance.Supply == UserMode.Intermediate || UserSettings.Instance.Supply == UserMode.Introductory)
                 {
                     if (supply_data[0].scarcity != null)
                         return true;
