@@ -146,7 +146,7 @@ namespace Xamarin.Forms
 
 			public Task<Stream> GetStreamAsync (Uri uri, CancellationToken cancellationToken) => new HttpClient ().GetStreamAsync (uri, cancellationToken);
 
-			public IIsolatedStorageFile GetUserStoreForApplication () => throw new NotSupportedException ();
+			public IIsolatedStorageFile GetUserStoreForApplication () => new IsolatedStore ();
 
 			public void OpenUriAction (Uri uri)
 			{
@@ -157,6 +157,33 @@ namespace Xamarin.Forms
 			public void StartTimer (TimeSpan interval, Func<bool> callback) => UiLoop.Main.StartTimer (interval, callback);
 
 			public void QuitApplication () => UiLoop.Main.Quit ();
+		}
+
+		/// <summary>The app's isolated storage (UriImageSource's cache): a folder in the app's files folder, as on a device.</summary>
+		class IsolatedStore : IIsolatedStorageFile
+		{
+			static string Full (string path) =>
+				Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), ".isolated-storage", path);
+
+			public Task CreateDirectoryAsync (string path)
+			{
+				Directory.CreateDirectory (Full (path));
+				return Task.CompletedTask;
+			}
+
+			public Task<bool> GetDirectoryExistsAsync (string path) => Task.FromResult (Directory.Exists (Full (path)));
+
+			public Task<bool> GetFileExistsAsync (string path) => Task.FromResult (File.Exists (Full (path)));
+
+			public Task<DateTimeOffset> GetLastWriteTimeAsync (string path) => Task.FromResult (new DateTimeOffset (File.GetLastWriteTimeUtc (Full (path))));
+
+			public Task<Stream> OpenFileAsync (string path, FileMode mode, FileAccess access) => OpenFileAsync (path, mode, access, FileShare.Read);
+
+			public Task<Stream> OpenFileAsync (string path, FileMode mode, FileAccess access, FileShare share)
+			{
+				Directory.CreateDirectory (Path.GetDirectoryName (Full (path)));
+				return Task.FromResult<Stream> (new FileStream (Full (path), mode, access, share));
+			}
 		}
 	}
 }

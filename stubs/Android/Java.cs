@@ -29,6 +29,12 @@ namespace Java.Lang
 		public static Class FromType (Type type) => new Class { Type = type };
 	}
 
+	/// <summary>As Android throws for a span or index outside the text (e.g. SetSpan with a negative start).</summary>
+	public class IndexOutOfBoundsException : System.Exception
+	{
+		public IndexOutOfBoundsException (string message) : base (message) { }
+	}
+
 	public static class JavaSystem
 	{
 		/// <summary>Milliseconds of the stand-in's clock (virtual time, see Android.StandIn.UiLoop).</summary>

@@ -34,8 +34,11 @@ namespace Android.Text
 
 		public int Length () => Text.Length;
 
+		/// <summary>Like Android's: a start or end outside 0..Length, or an end before the start, throws.</summary>
 		public void SetSpan (Java.Lang.Object what, int start, int end, SpanTypes flags)
 		{
+			if (start < 0 || end < 0 || start > Text.Length || end > Text.Length || end < start)
+				throw new IndexOutOfBoundsException ("setSpan (" + start + " ... " + end + ") " + (end < start ? "has end before start" : start < 0 || end < 0 ? "starts before 0" : "ends beyond length " + Text.Length));
 			Spans.RemoveAll (p => p.What == what);
 			Spans.Add (new Span { What = what, Start = start, End = end, Flags = flags });
 		}
@@ -79,7 +82,7 @@ namespace Android.Text
 			}
 			var result = new SpannableStringBuilder (text.ToString ().TrimEnd ('\n'));
 			foreach (var (what, start, end) in spans)
-				result.SetSpan (what, start, System.Math.Min (end, result.Length ()), SpanTypes.InclusiveExclusive);
+				result.SetSpan (what, System.Math.Min (start, result.Length ()), System.Math.Min (end, result.Length ()), SpanTypes.InclusiveExclusive);
 			return result;
 		}
 	}
