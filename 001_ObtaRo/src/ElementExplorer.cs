@@ -561,6 +561,9 @@ namespace ObtaRo
         public void SetElement(int atomicNumber)
         {
             SetElement(atomicNumber, true, AppGeneral.Instance.Device == DeviceType.Phone);
+            // This opening load already keeps the mini map hidden (noNavigator), so the first-time
+            // guard is used up here; otherwise it would swallow the first step to a neighbour.
+            FirstTime = false;
             ElementWidget.ElementWidgetColours.getNormalElementNameBackgroundColour(atomicNumber);
             AppGeneral.Instance.BackActionList.Clear();
             AppGeneral.Instance.BackActionList.Add(onBackPressed);

@@ -1148,9 +1148,8 @@ namespace ObtaRo.DetailView
 
         private CustomTable Oxidation()
         {
-            // Gated on the Bonds mode, not the Oxidation mode checked by DoWork, so both settings
-            // must allow it.
-            if (UserSettings.Instance.Bonds > UserMode.Intermediate)
+            // Gated on its own (Oxidation) level, as the settings offer it apart from Bonds.
+            if (UserSettings.Instance.Oxidation > UserMode.Intermediate)
             {
                 List<Elements.Isotope> i = element.GetIsotopes();
                 // FourCols needs rows 0 to 2 (states, spacer, headings) plus 2 per isotope. Other
@@ -1265,9 +1264,9 @@ namespace ObtaRo.DetailView
             // are never checked here.
             if (supply_data.Count > 0 && !supply_data[0].Empty)
             {
-                // At Intermediate or Off only scarcity counts. Advanced accepts any of the listed
-                // fields. Any other mode falls through and returns false.
-                if (UserSettings.Instance.Supply == UserMode.Intermediate || UserSettings.Instance.Supply == UserMode.Off)
+                // Below Advanced (the settings' basic level) only scarcity counts, as only its row
+                // is shown there. Advanced accepts any of the listed fields.
+                if (UserSettings.Instance.Supply < UserMode.Advanced)
                 {
                     if (supply_data[0].scarcity != null)
                         return true;
