@@ -1148,9 +1148,8 @@ namespace ObtaRo.DetailView
 
         private CustomTable Oxidation()
         {
-            // Gated on the Bonds mode, not the Oxidation mode checked by DoWork, so both settings
-            // must allow it.
-            if (UserSettings.Instance.Bonds > UserMode.Intermediate)
+            // Gated on its own (Oxidation) level, as the settings offer it apart from Bonds.
+            if (UserSettings.Instance.Oxidation > UserMode.Intermediate)
             {
                 List<Elements.Isotope> i = element.GetIsotopes();
                 // FourCols needs rows 0 to 2 (states, spacer, headings) plus 2 per isotope. Other
