@@ -185,6 +185,8 @@ namespace ObtaRo.Tests
 
 		public void Dispose ()
 		{
+			// Animations still running (the explorer's fades) end before the next start resets the app.
+			Wait (6000);
 			try {
 				TorratiaData.Instance ().Connection ().Close ();
 			} catch (Exception) {
