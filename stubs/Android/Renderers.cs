@@ -280,6 +280,21 @@ namespace Xamarin.Forms.Platform.Android
 			Fill (root);
 		}
 
+		/// <summary>After the element's measure is invalidated, runs relayout once on the loop, however often it was invalidated meanwhile.</summary>
+		internal static void RelayoutWhenInvalidated (VisualElement view, Action relayout)
+		{
+			bool pending = false;
+			view.MeasureInvalidated += (s, e) => {
+				if (pending)
+					return;
+				pending = true;
+				UiLoop.Main.Post (() => {
+					pending = false;
+					relayout ();
+				});
+			};
+		}
+
 		static void Fill (VisualElement root)
 		{
 			if (root == null)
@@ -296,16 +311,7 @@ namespace Xamarin.Forms.Platform.Android
 		public static IVisualElementRenderer GetRenderer (VisualElement view)
 		{
 			Platform.Attach (view);
-			bool pending = false;
-			view.MeasureInvalidated += (s, e) => {
-				if (pending)
-					return;
-				pending = true;
-				UiLoop.Main.Post (() => {
-					pending = false;
-					LayOut (view);
-				});
-			};
+			Platform.RelayoutWhenInvalidated (view, () => LayOut (view));
 			LayOut (view);
 			return Platform.GetRenderer (view);
 		}
@@ -335,16 +341,7 @@ namespace Xamarin.Forms.Platform.Android
 			var bounds = new Rectangle (0, 0, dm.WidthPixels / dm.Density, dm.HeightPixels / dm.Density);
 			Platform.Attach (page);
 			page.Layout (bounds);
-			bool pending = false;
-			page.MeasureInvalidated += (s, e) => {
-				if (pending)
-					return;
-				pending = true;
-				UiLoop.Main.Post (() => {
-					pending = false;
-					page.ForceLayout ();
-				});
-			};
+			Platform.RelayoutWhenInvalidated (page, page.ForceLayout);
 			((IPageController)page).SendAppearing ();
 		}
 	}
