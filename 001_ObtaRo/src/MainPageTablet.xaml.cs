@@ -351,7 +351,7 @@ namespace ObtaRo
                     // Show intro to Settings Button
                     if (!UserSettings.Instance.SettingsTipShown)
                     {
-                        var point = HelpOverlay.PointFromTopRight(settingsButton);
+                        var point = HelpOverlay.PointFromTopLeft(settingsButton);
                         HelpOverlay.Open(point, GC_XamarinLib.i18n.Translate("tips.setting_title"), GC_XamarinLib.i18n.Translate("tips.setting_body"), FullScreenOverlays, Heading.FontSize, "settings.png").Closed += () =>
                         {
                             UserSettings.Instance.SettingsTipShown = true;

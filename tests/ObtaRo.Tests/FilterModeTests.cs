@@ -212,6 +212,8 @@ namespace ObtaRo.Tests
 				Assert.Equal (ElementSummary.State.Liquid, state (35, s[35].boiling_k));
 				Assert.Equal (ElementSummary.State.Gas, state (35, s[35].boiling_k + 1));
 				Assert.Equal (ElementSummary.State.Liquid, state (2, 0.5));
+				Assert.Equal (ElementSummary.State.Liquid, state (95, 2000));
+				Assert.Equal (ElementSummary.State.Gas, state (95, 3000));
 				Assert.Equal (ElementSummary.State.Unknown, state (104, 300));
 				// Berkelium has a melting point only: solid below it, unknown above.
 				Assert.Equal (ElementSummary.State.Solid, state (97, 1000));

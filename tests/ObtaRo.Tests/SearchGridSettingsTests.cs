@@ -298,6 +298,10 @@ namespace ObtaRo.Tests
 				app.Click (In (app.Showing<WelcomeMenu> ().Single (), Translate ("menus.settings.intermediate")));
 				Assert.Empty (app.Showing<WelcomeMenu> ());
 				Assert.Equal ((UserMode.Intermediate, UserMode.Intermediate), (UserSettings.Instance.AppMode, UserSettings.Instance.AtomicData));
+				var panel = Tip (app, "tips.setting_title").Children.OfType<RelativeLayout> ().Single ();
+				var at = HelpOverlay.GetAbsoluteLocation (panel);
+				Assert.InRange (at.X, 0, app.Page.Width - panel.Width);
+				Assert.InRange (at.Y, 0, app.Page.Height - panel.Height);
 				CloseTip (app, Tip (app, "tips.setting_title"));
 				Assert.Null (Tip (app, "tips.setting_title"));
 				app.TouchTile (1, doubleTap: true);
