@@ -73,6 +73,7 @@ namespace ObtaRo
             Children.Add(close, RelativeConstraint.layout_align_parent_right(crossSize * 1.3, SettingsMenu.HorizontalIndent), Constraint.Constant(iOSphone ? 20 : AppGeneral.TopIndent), Constraint.Constant(crossSize * 1.3), Constraint.Constant(crossSize * 1.3));
             close.Clicked += (sender, e) => {
                 onBackPressed();
+                AppGeneral.Instance.BackActionList.Remove(onBackPressed);
             };
 
             WebViewFromResource webview = new WebViewFromResource("About.html");
@@ -80,7 +81,7 @@ namespace ObtaRo
             // the bottom.
             Children.Add(webview, Constraint.Constant(SettingsMenu.HorizontalIndent), RelativeConstraint.layout_below(heading, SettingsMenu.VerticalSpacing), RelativeConstraint.layout_match_parent_width(2 * SettingsMenu.HorizontalIndent), Constraint.RelativeToView(heading, (parent, sibling) => { return parent.Height - sibling.Y - sibling.Height - SettingsMenu.VerticalSpacing; }));
             // Registered as a back action so the hardware back button closes the menu like the
-            // cross does.
+            // cross does; the cross unregisters it.
             AppGeneral.Instance.BackActionList.Add(onBackPressed);
         }
 

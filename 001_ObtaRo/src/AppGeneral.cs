@@ -345,7 +345,7 @@ namespace ObtaRo
 			var builder = new StringBuilder ();
 			foreach (char c in value) {
 				if (c > 127) {
-					string encodedValue = "{\\u" + ((int)c) + "}";
+					string encodedValue = "\\u" + ((int)c).ToString ("x4");
 					builder.Append (encodedValue);
 				} else {
 					builder.Append (c);

@@ -802,6 +802,8 @@ namespace ObtaRo
                                     if (ct.ColSpan > 1)
                                     {
                                         AddItem(ct.Content, c, nr, ct.ColSpan);
+                                        // The stored width already is the span's combined width.
+                                        cellContents[c, nr].Width = ct.Width;
                                     }
                                     else
                                     {
@@ -810,7 +812,7 @@ namespace ObtaRo
                                 }
                                 if (ct.Content != null)
                                 {
-                                    ct.Content.Parent = null;
+                                    // The item lives on in the new grid, so it keeps its Parent.
                                     ct.Content._Platform = null;
                                 }
                                 ct._Platform = null;
@@ -822,7 +824,7 @@ namespace ObtaRo
                                 }
                                 if (ct.Content != null)
                                 {
-                                    ct.Content.Parent = null;
+                                    // The item lives on in the new grid, so it keeps its Parent.
                                     ct.Content._Platform = null;
                                 }
                                 ct._Platform = null;

@@ -169,13 +169,12 @@ namespace ObtaRo
 
             double contentSize = 1;
 
-            // One DetailViewInner is shared by every explorer instance. The ViewComplete handler
-            // is attached only on first creation, so it stays bound to the first explorer's
-            // fields, not to later ones.
+            // One DetailViewInner is shared by every explorer instance. Each explorer attaches its
+            // ViewComplete and swipe handlers when it opens (SetElement) and detaches them when it
+            // closes, so only the open explorer reacts to the shared view.
             if (staticContent == null)
             {
                 staticContent = new DetailViewInner(Overlays, this);
-                staticContent.ViewComplete += StaticContent_ViewComplete;
             }
             // The shared view is re-parented into this explorer, so any earlier explorer that held
             // it no longer displays it.
@@ -186,7 +185,6 @@ namespace ObtaRo
             ContentBorder.Children.Add(Content, Constraint.Constant(contentSize), Constraint.Constant(contentSize), RelativeConstraint.layout_match_parent_width(2 * contentSize), RelativeConstraint.layout_match_parent_height(2 * contentSize));
 
             Content.TwoFingerEvents = true;
-            Content.TwoFingerSwipe += ScrollDetected;
 
             UpWidget = new SimpleElementWidget();
             DownWidget = new SimpleElementWidget();
@@ -314,6 +312,8 @@ namespace ObtaRo
             if (Content != null)
             {
                 Children.Remove(staticContent);
+                Content.ViewComplete -= StaticContent_ViewComplete;
+                Content.TwoFingerSwipe -= ScrollDetected;
             }
             CancelAndHideNavigator();
 
@@ -560,6 +560,10 @@ namespace ObtaRo
         /// </summary>
         public void SetElement(int atomicNumber)
         {
+            Content.ViewComplete -= StaticContent_ViewComplete;
+            Content.ViewComplete += StaticContent_ViewComplete;
+            Content.TwoFingerSwipe -= ScrollDetected;
+            Content.TwoFingerSwipe += ScrollDetected;
             SetElement(atomicNumber, true, AppGeneral.Instance.Device == DeviceType.Phone);
             // This opening load already keeps the mini map hidden (noNavigator), so the first-time
             // guard is used up here; otherwise it would swallow the first step to a neighbour.
@@ -631,7 +635,7 @@ namespace ObtaRo
                 {
                     if (!AppGeneral.Instance.StopAlpha)
                     {
-                        if (x < 3.0 / 4.0)
+                        if (x < 2.0 / 3.0)
                         {
                             widget.Opacity = 1;
                         }

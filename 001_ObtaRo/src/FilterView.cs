@@ -66,15 +66,15 @@ namespace ObtaRo
             );
 
             var scroller = new ScrollViewPlus();
-            // The scroller fills from just below the separator to the bottom of this view.
-            // Example: view height 600, separator at Y 40 and height 1 gives a scroller height of
-            // 559.
+            // The scroller fills from the divider spacing below the separator to the bottom of this
+            // view. Example: view height 600, separator at Y 40 and height 1 gives a scroller
+            // height of 554.
             Children.Add(scroller,
                 xConstraint: Constraint.Constant(HorizontalIndent),
                 yConstraint: RelativeConstraint.layout_below(separator, DividerSpacing),
                 widthConstraint: RelativeConstraint.layout_match_parent_width(HorizontalIndent * 2),
                 heightConstraint: Constraint.RelativeToView(separator,
-                    (parent, sibling) => parent.Height - sibling.Y - sibling.Height)
+                    (parent, sibling) => parent.Height - sibling.Y - sibling.Height - DividerSpacing)
             );
 
             // Every panel is chained below the divider before it, so the order of the Add calls

@@ -479,10 +479,11 @@ namespace ObtaRo
         public void ShowSelectedOnly()
         {
             // Built from FilteredElements rather than ActiveElements, so calling it again can
-            // bring back rows that are selected.
+            // bring back rows that are selected; sorted again, as FilteredElements is not.
             this.ActiveElements = (from x in this.FilteredElements
                                    where this.IsElementSelected(x.atomic_number)
                                    select x).ToList();
+            this.Sort();
         }
     }
 

@@ -393,7 +393,7 @@ namespace ObtaRo
 		/// </summary>
 		void HandleMenuClosed()
 		{
-			MainFrame.A11yEnabled = false;
+			MainFrame.A11yEnabled = true;
 
 			if (CurrentMenu != null && CurrentMenu.Content != null && CurrentMenu.Content is SettingsMenu) {
 				if (currentTrend != null && currentTrend.Field != null) {

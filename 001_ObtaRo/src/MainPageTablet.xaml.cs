@@ -521,8 +521,8 @@ namespace ObtaRo
             }
             else
             {
-                // Back on the main screen
-                MainFrame.A11yEnabled = true;
+                // Back on the main screen, unless ShowWelcome above has opened the welcome again
+                MainFrame.A11yEnabled = UserSettings.Instance.SetupComplete;
                 // Re-logs the stored page name so analytics sees the return to the page behind the
                 // menu.
                 AnalyticsHelper.Instance.TrackItem(AnalyticsHelper.Instance.MainPageName(), AnalyticsHelper.AnalyticsType.ViewPage);

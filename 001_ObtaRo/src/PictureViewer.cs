@@ -125,6 +125,7 @@ namespace ObtaRo
                 Constraint.Constant (crossSideLength*1.3), Constraint.Constant (crossSideLength*1.3));
             close.Clicked += (sender, e) => {
                 onBackPressed ();
+                AppGeneral.Instance.BackActionList.Remove(onBackPressed);
             };
 
             // Enable closing on back button

@@ -45,6 +45,7 @@ namespace ObtaRo
 			closeButton.Clicked += delegate
 			{
 				onBackPressed();
+				AppGeneral.Instance.BackActionList.Remove(onBackPressed);
 			};
 
 			LabelPlus headerLabel = new LabelPlus()

@@ -176,7 +176,7 @@ namespace ObtaRo
 		/// </summary>
 		private void onBackPressed()
 		{
-			SlideInMenu parent = (SlideInMenu)Parent;
+			SlideInMenu parent = Parent as SlideInMenu;
 
 			if(parent != null)
 			{

@@ -144,13 +144,17 @@ namespace ObtaRo
 
             if (AutoNetDisable)
             {
-                // The handler stays attached to the shared AppGeneral instance, which keeps this
-                // button alive while that instance holds the event.
+                // The handler holds this button only weakly, so the shared AppGeneral instance does
+                // not keep a closed page's button alive; once it is gone the handler drops itself.
                 IsEnabled = AppGeneral.Instance.NetworkStatus;
-                AppGeneral.Instance.NetworkStatusEvent += (status) =>
+                var self = new WeakReference<SelectorButton>(this);
+                Action<bool> handler = null;
+                handler = (status) =>
                 {
-                    IsEnabled = status;
+                    if (self.TryGetTarget(out SelectorButton button)) button.IsEnabled = status;
+                    else AppGeneral.Instance.NetworkStatusEvent -= handler;
                 };
+                AppGeneral.Instance.NetworkStatusEvent += handler;
             }
 
             Update();

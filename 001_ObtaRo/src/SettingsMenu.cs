@@ -72,7 +72,7 @@ namespace ObtaRo
             bool handsetIOS = ((AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone) && (Device.OS == TargetPlatform.iOS));
 
             headingFont = headingFont.WithSize(headingFont.FontSize * 1.1);
-            regularFont = headingFont.WithSize(regularFont.FontSize * ((AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone) ? 1.4 : 1.1));
+            regularFont = regularFont.WithSize(regularFont.FontSize * ((AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone) ? 1.4 : 1.1));
 
             ScrollViewPlus scroll = new ScrollViewPlus();      
 

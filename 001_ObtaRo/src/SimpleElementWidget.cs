@@ -9,10 +9,10 @@ namespace ObtaRo
 		{
 			set
 			{
-				// Each true adds the handler again, so setting true twice fires Clicked twice per
-				// tap; the constructor already subscribes once.
+				// The handler is removed before it is added, so it is attached at most once,
+				// whether or not the constructor's subscription is still in place.
+				button.Clicked -= ClickHandler;
 				if (value) button.Clicked += ClickHandler;
-				else button.Clicked -= ClickHandler;
 			}
 		}
 		private LabelPlus Name, Number;

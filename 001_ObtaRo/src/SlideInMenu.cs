@@ -65,8 +65,8 @@ namespace ObtaRo
 		}
 
 		/// <summary>
-		/// Content must be set before Init runs; the parameterless constructor leaves it null.
-		/// Children are added bottom to top: faint box, backdrop button, then content.
+		/// Children are added bottom to top: faint box, backdrop button, then content (none for
+		/// the parameterless constructor, which leaves it null).
 		/// </summary>
 		void Init()
 		{
@@ -87,8 +87,10 @@ namespace ObtaRo
 				}
 			};
 
-			Content.BackgroundColor = AppGeneral.HomeBackgroundGrey;
-			Children.Add (Content);
+			if (Content != null) {
+				Content.BackgroundColor = AppGeneral.HomeBackgroundGrey;
+				Children.Add (Content);
+			}
 		}
 
 		bool AlreadyAddedToParent()
@@ -118,7 +120,7 @@ namespace ObtaRo
 				top.RaiseChild (this);
 				top.ForceLayout ();
 			} else {
-				top.Children.Add (this, Constraint.Constant ( padding), Constraint.Constant (0), 
+				top.Children.Add (this, Constraint.Constant (0), Constraint.Constant (padding), 
 					RelativeConstraint.layout_match_parent_width(),
 					RelativeConstraint.layout_match_parent_height (padding)
 				);

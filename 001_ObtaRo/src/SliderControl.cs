@@ -270,10 +270,10 @@ namespace ObtaRo
 					{
 						CancelAndHideSlideValue();
 					}
+					// Cleared only when not cancelled: a cancelled run's source has already been
+					// replaced by a newer change's.
+					CTS = null;
 				}
-				// Cleared even when cancelled; a newer change will already have set its own
-				// source.
-				CTS = null;
 			}
 		}
 

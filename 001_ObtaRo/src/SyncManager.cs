@@ -102,7 +102,9 @@ namespace ObtaRo
                         try {
                             JToken index = GetJson("/");
                             if (index != null) {
-                                ProcessIndex(index);
+                                // Waits for every entry, so LastSync follows the whole index and
+                                // a bad entry is caught below.
+                                ProcessIndex(index).Wait();
                             }
                         } catch (Exception e) {
                             AppGeneral.ConsoleOutS("Sync exception: " + e.ToString());
@@ -164,10 +166,9 @@ namespace ObtaRo
         /// Expects an array of objects with id and version. Entries with a null id or version are
         /// skipped.
         /// </summary>
-        private async void ProcessIndex(JToken index)
+        private async Task ProcessIndex(JToken index)
         {
-            // A non-array index makes this cast throw, and async void means the exception is not
-            // caught by the caller.
+            // A non-array index makes this cast throw; the caller catches it.
             JArray a = (JArray)index;
             if (a != null) {
                 foreach (JToken j in a) {

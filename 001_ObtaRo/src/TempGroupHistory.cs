@@ -48,9 +48,8 @@ namespace ObtaRo
 
 		public double MinimumRequiredHeight()
 		{
-            // Adds 1 between the two buttons, although Temp is laid out 4 below History, so this
-            // is smaller than the height the layout actually uses.
-            return Temp.RequiredHeight() + 1 + History.RequiredHeight();
+            // Adds the 4 that Temp is laid out below History.
+            return Temp.RequiredHeight() + 4 + History.RequiredHeight();
 		}
 
 		protected override void OnSizeAllocated(double width, double height)

@@ -65,6 +65,7 @@ namespace ObtaRo
 			closeButton.Clicked += delegate
 			{
 				onBackPressed();
+				AppGeneral.Instance.BackActionList.Remove(onBackPressed);
 			};
 
 			LabelPlus headerLabel = new LabelPlus()
@@ -151,8 +152,8 @@ namespace ObtaRo
 			 	null,
 				RelativeConstraint.layout_below(periodicVideosLink, 3 * AppGeneral.TopIndent));
 
-			// Registered on every construction; onBackPressed does not remove it from
-			// BackActionList.
+			// Registered on every construction; the back press that runs it removes it from
+			// BackActionList, and so does the close button.
 			AppGeneral.Instance.BackActionList.Add(onBackPressed);
 		}
 		void onBackPressed()

@@ -228,6 +228,12 @@ namespace Android.Views
 			AddView (child);
 		}
 
+		public void RemoveView (View child)
+		{
+			if (children.Remove (child))
+				child.Parent = null;
+		}
+
 		public void RemoveAllViews ()
 		{
 			foreach (var c in children)

@@ -232,6 +232,9 @@ namespace Android.Widget
 		public int FirstVisiblePosition => 0;
 		public int LastVisiblePosition => ChildCount - 1;
 
+		/// <summary>Shows the row at position first: the list scrolls to that row's top.</summary>
+		public void SetSelection (int position) => ScrollTo (0, Enumerable.Range (0, Math.Min (position, ChildCount)).Sum (i => GetChildAt (i).MeasuredHeight));
+
 		void Fill ()
 		{
 			var old = Enumerable.Range (0, ChildCount).Select (GetChildAt).ToList ();

@@ -270,6 +270,22 @@ namespace ObtaRo.Tests
 				Assert.Equal ("Indium", DetailName (app));
 				Assert.Equal (49, Marked (app));
 				Assert.True (AppHarness.Shows (Navigator (app)));
+
+				// Two fingers down and up without moving are no swipe.
+				var r = (ScrollViewPlusRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer (Detail (app));
+				Touch (r, MotionEventActions.Down, new [] { 400f }, new [] { 600f });
+				Touch (r, MotionEventActions.PointerDown, new [] { 400f, 550f }, new [] { 600f, 600f });
+				Touch (r, MotionEventActions.PointerUp, new [] { 400f, 550f }, new [] { 600f, 600f });
+				Touch (r, MotionEventActions.Up, new [] { 400f }, new [] { 600f });
+				app.Wait (1000);
+				Assert.Equal ("Indium", DetailName (app));
+
+				// Closed and opened again, the explorer still follows a swipe, one step at a time.
+				app.Back ();
+				OpenDetail (app, Gold);
+				TwoFingerSwipe (app, -300, 0);
+				WaitLoaded (app);
+				Assert.Equal ("Mercury", DetailName (app));
 				Settle (app);
 			}
 		}
@@ -338,6 +354,11 @@ namespace ObtaRo.Tests
 				// Tapping the popup closes it.
 				popup.CallOnClick ();
 				Assert.Equal (global::Android.Views.ViewStates.Gone, popup.Visibility);
+
+				// Each tap shows one note: the one before goes.
+				TapNative (app, term);
+				TapNative (app, term);
+				Assert.Single (NativeTree (facts).OfType<ATextView> (), v => v.Text.Contains (entry.Body));
 				Settle (app);
 			}
 		}
@@ -432,6 +453,24 @@ namespace ObtaRo.Tests
 				Assert.True (left == t.getElementToLeft (z, true), "left " + z);
 				Assert.True (right == t.getElementToRight (z, true), "right " + z);
 			}
+		}
+
+		[Fact]
+		public void DroppingEmptyRowsKeepsSpanWidthsAndTheItemsTable ()
+		{
+			var contents = new CustomTable.TableContents (new [] { 50, 60 }, new [] { 20, 20, 20 }) { Padding = 4 };
+			var spanned = new CustomTable.LabelItem { Text = "spans both columns" };
+			var single = new CustomTable.LabelItem { Text = "one cell" };
+			contents.AddItem (spanned, 0, 0, 2);
+			contents.AddItem (single, 1, 2);
+			var table = new CustomTable (null, false, Color.Red, contents);
+
+			contents.removeEmptyRows ();
+			Assert.Equal (2, contents.Rows);
+			Assert.Equal ((114, 2), (contents.cellContents [0, 0].Width, contents.cellContents [0, 0].ColSpan));
+			Assert.Same (single, contents.cellContents [1, 1].Content);
+			Assert.Same (table, spanned.Parent);
+			Assert.Same (table, single.Parent);
 		}
 
 		[Fact]

@@ -66,6 +66,13 @@ namespace ObtaRo.Tests
 				app.Back ();
 				Assert.Empty (app.Showing<VideoList> ());
 				Assert.Single (app.Showing<ElementExplorer> ());
+
+				// Closed with its cross instead, the list leaves the next back to the detail view.
+				app.Click (In<ElementExplorer> (app, "Video"));
+				app.Click (In<VideoList> (app, "Close"));
+				Assert.Empty (app.Showing<VideoList> ());
+				app.Back ();
+				Assert.Empty (app.Showing<ElementExplorer> ());
 				Assert.Empty (AppHarness.Loop.Errors);
 			}
 		}
@@ -179,12 +186,14 @@ namespace ObtaRo.Tests
 						Assert.Empty (server.Requests);
 						app.Click (app.ButtonCalled ("Continue"));
 
+						// The last sync is set once every index entry is in.
+						Assert.True (app.WaitUntil (() => UserSettings.Instance.LastSync > before));
 						string thumb = Path.Combine (app.FilesDir, "element5_image_usage_url_m.jpg");
-						Assert.True (app.WaitUntil (() => File.Exists (thumb) && new FileInfo (thumb).Length == 9 && Db<int> ("SELECT __version FROM bonds") == 2));
+						Assert.Equal (9, new FileInfo (thumb).Length);
+						Assert.Equal (2, Db<int> ("SELECT __version FROM bonds"));
 						Assert.Equal ("New uses", Db<string> ("SELECT uses FROM elements WHERE atomic_number = 6"));
 						Assert.Equal (2, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 6"));
 						Assert.Contains ("\"compound_used\":\"water\"", Db<string> ("SELECT body FROM bonds"));
-						Assert.True (UserSettings.Instance.LastSync > before);
 
 						// Sync off in the settings: the next run fetches nothing.
 						app.Click (app.ButtonCalled ("Settings"));
@@ -213,18 +222,28 @@ namespace ObtaRo.Tests
 					"element7/3.json", "{\"group\": \"15\", \"uses\": null, \"history\": \"Kept\", \"image_state_url\": \"{server}/element7_image_state_url_3_1_f.jpg\"}",
 					"element7_image_state_url_3_1_m.jpg", "new",
 					"element130/2.json", "{\"name\": \"Unknown\"}",
+					"element5/2.json", "{\"image_usage_url\": \"{server}/element5_image_usage_url_2_1_f.jpg\"}",
 					"s3file/9.json", "{}",
+					"news/1.json", "{}",
 					"headings/1.json", "{}"))
 				using (var app = AppHarness.Start ("tablet")) {
 					app.Click (app.ButtonCalled ("Advanced"));
 					string history = Db<string> ("SELECT history FROM elements WHERE atomic_number = 8");
+					string carbonThumb = Path.Combine (app.FilesDir, "element5_image_usage_url_m.jpg");
+					File.WriteAllText (carbonThumb, "old");
+					var before = DateTime.Now;
 					PastSyncTimer (app);
 					app.Click (app.ButtonCalled ("Continue"));
+					// An item the app has no table for ("news") ends the sync, which still records it.
+					Assert.True (app.WaitUntil (() => UserSettings.Instance.LastSync > before, 20));
 					string thumb = Path.Combine (app.FilesDir, "element7_image_state_url_m.jpg");
-					Assert.True (app.WaitUntil (() => File.Exists (thumb) && new FileInfo (thumb).Length == 3));
+					Assert.Equal (3, new FileInfo (thumb).Length);
+					// A thumbnail the server lacks leaves the one the app has.
+					Assert.Equal ("old", File.ReadAllText (carbonThumb));
 
 					// Equal versions (element0, headings) and s3file are not fetched; an element the app lacks is, from 0.
-					Assert.Equal (new [] { "/", "/data/element130/deltas/0/2", "/data/element7/deltas/1/3", "/element7_image_state_url_3_1_m.jpg" }, server.Requests);
+					Assert.Equal (new [] { "/", "/data/element130/deltas/0/2", "/data/element5/deltas/1/2", "/element5_image_usage_url_2_1_m.jpg",
+						"/data/element7/deltas/1/3", "/element7_image_state_url_3_1_m.jpg" }, server.Requests);
 					Assert.Equal (0, Db<int> ("SELECT COUNT(*) FROM elements WHERE atomic_number > 118"));
 					Assert.Equal ("15", Db<string> ("SELECT group_num FROM elements WHERE atomic_number = 8"));
 					Assert.Null (Db<string> ("SELECT uses FROM elements WHERE atomic_number = 8"));
@@ -232,8 +251,7 @@ namespace ObtaRo.Tests
 					Assert.Equal (server.Address + "/element7_image_state_url_3_1_f.jpg", Db<string> ("SELECT image_state_url FROM elements WHERE atomic_number = 8"));
 					Assert.Equal (3, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 8"));
 					Assert.Equal (1, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 1"));
-					// The index's last entries (headings, s3file) are processed a second apart: let them finish.
-					app.WaitUntil (() => false, 2.5);
+					Assert.Empty (AppHarness.Loop.Errors);
 				}
 			} finally {
 				Environment.SetEnvironmentVariable ("OBTARO_SYNC_SERVER", null);

@@ -138,6 +138,15 @@ namespace ObtaRo.Tests
 				app.Click (app.ButtonCalled (Translate ("menus.settings.done")));
 				Assert.Equal (new [] { "Scandium (Sc)", "Iron (Fe)" }, Column (app, 0));
 
+				// Sorted by name, the chosen rows keep that order.
+				Cell (Grid (app).headings, 0).CallOnClick ();
+				app.Click (app.ButtonCalled (Translate ("grid.elements")));
+				app.Click (app.ButtonCalled (Translate ("grid.clearAll")));
+				Cell (Grid (app).rows.GetChildAt (0), 0).CallOnClick ();
+				Cell (Grid (app).rows.GetChildAt (2), 0).CallOnClick ();
+				app.Click (app.ButtonCalled (Translate ("menus.settings.done")));
+				Assert.Equal (new [] { "Actinium (Ac)", "Cadmium (Cd)" }, Column (app, 0));
+
 				app.Click (device == "tablet" ? app.ButtonCalled (Translate ("buttons.grid")) : In (grid, Translate ("buttons.home")));
 				app.Wait (1000);
 				Assert.Empty (app.Showing<GridHome> ());
@@ -192,6 +201,9 @@ namespace ObtaRo.Tests
 			using (var app = AppHarness.Start (device)) {
 				Welcome (app, "menus.settings.introductory");
 				var menu = OpenSettings (app);
+				// The settings' scroll bar stays shown: it does not fade.
+				var scroll = menu.Descendants ().OfType<ScrollViewPlus> ().Single (v => v.ShowVerticalScrollBar);
+				Assert.False (((ScrollViewPlusRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer (scroll)).ScrollbarFadingEnabled);
 				var labels = menu.Descendants ().OfType<LabelPlus> ().Select (l => l.Text).ToList ();
 				Assert.Contains (Translate ("menus.settings.version") + ": 1.0", labels);
 				Assert.Contains (labels, l => l.StartsWith (Translate ("menus.settings.lastsync") + ": "));
@@ -282,6 +294,9 @@ namespace ObtaRo.Tests
 				app.Click (In (about, Translate ("buttons.cross")));
 				Assert.Empty (app.Showing<AboutMenu> ());
 				Assert.Single (app.Showing<SettingsMenu> ());
+				// The next back closes the settings.
+				app.Back ();
+				Assert.Empty (app.Showing<SettingsMenu> ());
 				Assert.Empty (AppHarness.Loop.Errors);
 			}
 		}
@@ -331,6 +346,8 @@ namespace ObtaRo.Tests
 				Assert.Single (app.Showing<SettingsMenu> ());
 				app.Back ();
 				Assert.Empty (app.Showing<SettingsMenu> ());
+				// The page behind is open to accessibility again.
+				Assert.True (app.Page.FindByName<AbsoluteLayoutA11y> ("MainFrame").A11yEnabled);
 				Search (app, "Fe");
 				app.Back ();
 				Assert.Empty (app.Showing<SearchMenu> ());

@@ -37,13 +37,16 @@ namespace IxneZo
                 string path = ObtaRo.AppGeneral.LocalThumbImageFromURL(url, ObtaRo.AppGeneral.ThumbImageSize.Medium);
                 string localPath = Path.Combine(localDir, path);
 
+                // Downloaded beside the current image, which is replaced only once the new one
+                // has arrived; a failed download leaves it as it was.
+                wc.DownloadFile(urlM, localPath + ".new");
+
                 // Invalidate current image
                 if (File.Exists(localPath))
                 {
                     File.Delete(localPath);
                 }
-
-                wc.DownloadFile(urlM, localPath);
+                File.Move(localPath + ".new", localPath);
             }
             catch (System.Exception e)
             { }

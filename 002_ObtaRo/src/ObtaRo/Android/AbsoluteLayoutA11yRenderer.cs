@@ -33,9 +33,8 @@ namespace ObtaRo.Android
 			{
 			}
 
-			// Applies the property's current value on first attach. An element swap leaves the Yes
-			// set just above in place.
-			if (e.OldElement == null)
+			// Applies the property's current value to each new element.
+			if (e.NewElement != null)
 			{
 				OnElementPropertyChanged(this, new PropertyChangedEventArgs(AbsoluteLayoutA11y.A11yEnabledProperty.PropertyName));
 			}

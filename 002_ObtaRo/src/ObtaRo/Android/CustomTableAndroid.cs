@@ -393,8 +393,8 @@ namespace ObtaRo.Android
                             // When VCentre is set, its branch decides the final gravity.
                             if((cell.Content.HCentre && !(v is TextView))) ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.CenterHorizontal;
                             if(cell.Content.VCentre) {
-                                if(cell.Content.HCentre) ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.CenterVertical;
-                                else ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.Center;
+                                if(cell.Content.HCentre) ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.Center;
+                                else ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.CenterVertical;
                             }
 							cell._Platform = v;
                             lpcp.SetMargins(gap, top, gap, gap);
@@ -524,10 +524,11 @@ namespace ObtaRo.Android
             v.Click += (sender, e) => {
                 contents.Content.onClick(contents.Content);
                 if(item.GlossaryInfo != null) {
-                    // Only one glossary note is shown at a time. The previous note is hidden
-                    // before a new one is created.
+                    // Only one glossary note is shown at a time. The previous note is hidden and
+                    // removed before a new one is created.
                     if(glossaryView != null) {
                         glossaryView.Visibility = ViewStates.Gone;
+                        layout.RemoveView(glossaryView);
                         glossaryView = null;
                        }
                     glossaryView = new TextView(this.Context);

@@ -163,7 +163,7 @@ namespace ObtaRo.Android
 
         private void HandleRequestScrollToTop()
         {
-            MainTable.ScrollTo(0, 0);
+            MainTable.SetSelection(0);
         }
 
         private void HandleRequestRowRedraw(int row)

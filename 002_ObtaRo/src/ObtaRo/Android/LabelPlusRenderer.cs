@@ -106,8 +106,9 @@ namespace ObtaRo.Android
 
             public override void UpdateDrawState(TextPaint ds)
             {
-                // Only the link colour is set; the paint's plain text colour is left as it is.
+                // The link is drawn in its own colour.
                 ds.LinkColor = color.ToAndroid().ToArgb();
+                ds.Color = color.ToAndroid();
                 ds.UnderlineText = true;
             }
         }

@@ -237,6 +237,8 @@ namespace ObtaRo.Android
             }
             catch
             {
+                // Shown as an error, so the spinner does not wait for a player that never starts.
+                ErrorOccurred = true;
             }
 
             return false;

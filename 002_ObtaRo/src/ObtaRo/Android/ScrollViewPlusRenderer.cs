@@ -101,13 +101,15 @@ namespace ObtaRo.Android
                     retval = false;
 
                     // The start point is taken from the first multi-touch event seen while no
-                    // swipe is in progress.
+                    // swipe is in progress; the stop point starts there too.
                     if (mode == NONE)
                     {
                         mode = SWIPE;
 
                         startY = touch.GetY();
                         startX = touch.GetX();
+                        stopY = startY;
+                        stopX = startX;
                     }
 
                     var action = (touch.Action & MotionEventActions.Mask);
@@ -128,8 +130,8 @@ namespace ObtaRo.Android
 
                             mode = NONE;
 
-                            // stopY and stopX are only set on move events, so a swipe without
-                            // moves compares against the previous gesture's stop point.
+                            // stopY and stopX follow the move events, so a gesture without moves
+                            // travels nowhere.
                             if (Math.Abs(startY - stopY) > TRESHOLD)
                             {
                                 if (startY > stopY)
@@ -211,9 +213,9 @@ namespace ObtaRo.Android
 
             if (e.PropertyName == ScrollViewPlus.ShowVerticalScrollBarProperty.PropertyName)
             {
-                // Fading is enabled when the bar is meant to be shown, so this property controls
-                // whether the scrollbar fades out.
-                scrollView.ScrollbarFadingEnabled = scrollViewPlus.ShowVerticalScrollBar;
+                // Fading is disabled when the bar is meant to be shown, so it stays visible;
+                // otherwise it fades out.
+                scrollView.ScrollbarFadingEnabled = !scrollViewPlus.ShowVerticalScrollBar;
             }
         }
     }

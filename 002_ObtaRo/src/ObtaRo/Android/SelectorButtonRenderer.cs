@@ -232,9 +232,9 @@ namespace ObtaRo.Android
 
             lock (this)
             {
-                // With no image and nothing cached there is nothing to draw, so the caller keeps
-                // the current background.
-                if (element.Image == null && OriginalBg == null) return null;
+                // With no image and nothing cached, or no size yet (OnSizeChanged draws it then),
+                // there is nothing to draw, so the caller keeps the current background.
+                if ((element.Image == null && OriginalBg == null) || w == 0 || h == 0) return null;
 
                 if (OriginalBg == null)
                 {

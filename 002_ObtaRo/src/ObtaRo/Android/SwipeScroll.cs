@@ -52,8 +52,8 @@ namespace ObtaRo.Android
                     break;
             }
 
-            // Consuming every event means the base scrolling is never run.
-            return true;
+            // Events are consumed during a two-finger swipe; otherwise the base view scrolls.
+            return mode == SWIPE || base.OnTouchEvent(touch);
         }
     }
 
