@@ -243,26 +243,25 @@ namespace ObtaRo
                 selectAllButton.A11yEnabled = false;
                 Table.A11yEnabled = false;
                 Table.OnUpdateAlly ();
+                // The Closed handler is attached once, with the menu that is then reused.
+                FiltersMenu.Closed += () => {
+                    Overlays.IsVisible = false;
+                    filtersButton.A11yEnabled = true;
+                    doneButton.A11yEnabled = true; 
+                    clearAllButton.A11yEnabled = true;
+                    elementsButton.A11yEnabled = true;
+                    selectAllButton.A11yEnabled = true;
+                    Table.A11yEnabled = true;
+                    Table.OnUpdateAlly();
+                    // The filter settings are applied again only after the menu closes, so changes
+                    // made in the filter view take effect on close.
+                    Table.ApplySettings (FilterSettings, true);
+                    GC.Collect();
+                };
             }
 
             Overlays.IsVisible = true;
             FiltersMenu.Open (Overlays, SlideInMenu.AnimationDirection.Right, 0, true, AppGeneral.Instance.AnimationsOn, AppGeneral.Instance.AlphaOn);
-            // A new Closed handler is attached on every tap, so with the reused menu the handlers
-            // pile up and each close runs all of them.
-            FiltersMenu.Closed += () => {
-                Overlays.IsVisible = false;
-                filtersButton.A11yEnabled = true;
-                doneButton.A11yEnabled = true; 
-                clearAllButton.A11yEnabled = true;
-                elementsButton.A11yEnabled = true;
-                selectAllButton.A11yEnabled = true;
-                Table.A11yEnabled = true;
-                Table.OnUpdateAlly();
-                // The filter settings are applied again only after the menu closes, so changes
-                // made in the filter view take effect on close.
-                Table.ApplySettings (FilterSettings, true);
-                GC.Collect();
-            };
         }
 
         private void onBackPressed ()

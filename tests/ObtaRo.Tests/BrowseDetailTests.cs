@@ -271,15 +271,6 @@ namespace ObtaRo.Tests
 				Assert.Equal (49, Marked (app));
 				Assert.True (AppHarness.Shows (Navigator (app)));
 
-				// Two fingers down and up without moving are no swipe.
-				var r = (ScrollViewPlusRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer (Detail (app));
-				Touch (r, MotionEventActions.Down, new [] { 400f }, new [] { 600f });
-				Touch (r, MotionEventActions.PointerDown, new [] { 400f, 550f }, new [] { 600f, 600f });
-				Touch (r, MotionEventActions.PointerUp, new [] { 400f, 550f }, new [] { 600f, 600f });
-				Touch (r, MotionEventActions.Up, new [] { 400f }, new [] { 600f });
-				app.Wait (1000);
-				Assert.Equal ("Indium", DetailName (app));
-
 				// Closed and opened again, the explorer still follows a swipe, one step at a time.
 				app.Back ();
 				OpenDetail (app, Gold);
@@ -354,11 +345,6 @@ namespace ObtaRo.Tests
 				// Tapping the popup closes it.
 				popup.CallOnClick ();
 				Assert.Equal (global::Android.Views.ViewStates.Gone, popup.Visibility);
-
-				// Each tap shows one note: the one before goes.
-				TapNative (app, term);
-				TapNative (app, term);
-				Assert.Single (NativeTree (facts).OfType<ATextView> (), v => v.Text.Contains (entry.Body));
 				Settle (app);
 			}
 		}

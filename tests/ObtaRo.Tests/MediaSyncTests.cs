@@ -186,14 +186,12 @@ namespace ObtaRo.Tests
 						Assert.Empty (server.Requests);
 						app.Click (app.ButtonCalled ("Continue"));
 
-						// The last sync is set once every index entry is in.
-						Assert.True (app.WaitUntil (() => UserSettings.Instance.LastSync > before));
 						string thumb = Path.Combine (app.FilesDir, "element5_image_usage_url_m.jpg");
-						Assert.Equal (9, new FileInfo (thumb).Length);
-						Assert.Equal (2, Db<int> ("SELECT __version FROM bonds"));
+						Assert.True (app.WaitUntil (() => File.Exists (thumb) && new FileInfo (thumb).Length == 9 && Db<int> ("SELECT __version FROM bonds") == 2));
 						Assert.Equal ("New uses", Db<string> ("SELECT uses FROM elements WHERE atomic_number = 6"));
 						Assert.Equal (2, Db<int> ("SELECT __version FROM elements WHERE atomic_number = 6"));
 						Assert.Contains ("\"compound_used\":\"water\"", Db<string> ("SELECT body FROM bonds"));
+						Assert.True (app.WaitUntil (() => UserSettings.Instance.LastSync > before));
 
 						// Sync off in the settings: the next run fetches nothing.
 						app.Click (app.ButtonCalled ("Settings"));
