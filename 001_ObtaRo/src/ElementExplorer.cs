@@ -555,8 +555,9 @@ namespace ObtaRo
         }
 
         /// <summary>
-        /// Public entry point. On phones the direction tiles start hidden. The back-action list is
-        /// reset so that the hardware back button closes this explorer.
+        /// Public entry point. On phones the direction tiles start hidden. This explorer takes the
+        /// shared view's ViewComplete and swipe events (once each; closing gives them up). The
+        /// back-action list is reset so that the hardware back button closes this explorer.
         /// </summary>
         public void SetElement(int atomicNumber)
         {
