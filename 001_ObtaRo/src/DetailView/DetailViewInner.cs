@@ -133,7 +133,7 @@ namespace ObtaRo.DetailView
                 // body.
                 item.GlossaryInfo = "<b>" + entry.Title + "</b>   " + GC_XamarinLib.i18n.Translate("tips.glossary_dismiss") + "<br><br>" + entry.Body + "<br><br>";
             }
-            item.Click += (Ignore) => HideAllGlossarys(Ignore.Parent.PlatformRenderer);
+            item.Click += (clickedItem) => HideAllGlossarys(clickedItem.Parent.PlatformRenderer);
         }
 
         public void UpdateChildrenLayout(ElementSummary elementSummary)
@@ -188,14 +188,14 @@ namespace ObtaRo.DetailView
             topBar.Children.Add(title, Constraint.Constant(DVPadding), Constraint.Constant(DVPadding), Constraint.Constant(width));
 
             int buttonSize = titleSize;
-            SelectorButton videoButton = new SelectorButton("podcast", buttonSize, null, true);
-            videoButton.A11y = GC_XamarinLib.i18n.Translate("buttons.audio");
+            SelectorButton podcastButton = new SelectorButton("podcast", buttonSize, null, true);
+            podcastButton.A11y = GC_XamarinLib.i18n.Translate("buttons.audio");
             // The button is pinned to the right edge with a gap of one button plus padding. The
-            // next button is positioned to its left from this one, so videoButton must be added
+            // next button is positioned to its left from this one, so podcastButton must be added
             // first.
-            topBar.Children.Add(videoButton, GC_XamarinLib.RelativeConstraint.layout_align_parent_right(buttonSize + DVPadding), Constraint.Constant(DVPadding), Constraint.Constant(buttonSize), Constraint.Constant(buttonSize));
-            videoButton.BackgroundColor = Color.Transparent;
-            videoButton.Clicked += (sender, e) =>
+            topBar.Children.Add(podcastButton, GC_XamarinLib.RelativeConstraint.layout_align_parent_right(buttonSize + DVPadding), Constraint.Constant(DVPadding), Constraint.Constant(buttonSize), Constraint.Constant(buttonSize));
+            podcastButton.BackgroundColor = Color.Transparent;
+            podcastButton.Clicked += (sender, e) =>
             {
                 AnalyticsHelper.Instance.TrackItem("Podcast", AnalyticsHelper.AnalyticsType.ViewPage, true);
                 AnalyticsHelper.Instance.IsDetailsView(true);
@@ -204,13 +204,13 @@ namespace ObtaRo.DetailView
             // When there is no audio_url the button is hidden, but it is still in the layout, so
             // the play button keeps its position.
             if (element.audio_url == null)
-                videoButton.IsVisible = false;
+                podcastButton.IsVisible = false;
 
-            SelectorButton audioButton = new SelectorButton("play", buttonSize, null, true);
-            audioButton.A11y = GC_XamarinLib.i18n.Translate("buttons.play");
-            topBar.Children.Add(audioButton, GC_XamarinLib.RelativeConstraint.layout_toLeftOf(videoButton, (buttonSize + DVPadding)), Constraint.Constant(DVPadding), Constraint.Constant(buttonSize), Constraint.Constant(buttonSize));
-            audioButton.BackgroundColor = Color.Transparent;
-            audioButton.Clicked += (sender, e) =>
+            SelectorButton playButton = new SelectorButton("play", buttonSize, null, true);
+            playButton.A11y = GC_XamarinLib.i18n.Translate("buttons.play");
+            topBar.Children.Add(playButton, GC_XamarinLib.RelativeConstraint.layout_toLeftOf(podcastButton, (buttonSize + DVPadding)), Constraint.Constant(DVPadding), Constraint.Constant(buttonSize), Constraint.Constant(buttonSize));
+            playButton.BackgroundColor = Color.Transparent;
+            playButton.Clicked += (sender, e) =>
             {
                 AnalyticsHelper.Instance.TrackItem("Video", AnalyticsHelper.AnalyticsType.ViewPage, true);
                 AnalyticsHelper.Instance.IsDetailsView(true);
@@ -454,9 +454,9 @@ namespace ObtaRo.DetailView
         /// Gives a percentage of the content width after removing one DVPadding per column. For
         /// example, width 1000 with 4 columns at 25 % gives (1000 - 32) * 25 / 100 = 242.
         /// </summary>
-        private int cellWidth(double percent, int totalRows)
+        private int cellWidth(double percent, int columnCount)
         {
-            int padding = totalRows * DVPadding;
+            int padding = columnCount * DVPadding;
             return (int)((double)(width - padding) * percent / 100);
         }
 
@@ -814,7 +814,7 @@ namespace ObtaRo.DetailView
                 }
             }
 
-            factBox.Padding = 8;
+            factBox.Padding = DVPadding;
             factBox.removeEmptyRows();
             return new CustomTable(GC_XamarinLib.i18n.Translate("panel.fact_box"), true, ElementColor, factBox, subtitleSize);
         }
@@ -934,7 +934,7 @@ namespace ObtaRo.DetailView
                     }
                 };
             usesData.AddItems(0, 0, addData.ToArray(), 1);
-            usesData.Padding = 8;
+            usesData.Padding = DVPadding;
             usesData.removeEmptyRows();
             return new CustomTable(GC_XamarinLib.i18n.Translate("panel.uses"), true, ElementColor, usesData, subtitleSize) { InitiallyHidden = true };
         }
@@ -1018,7 +1018,7 @@ namespace ObtaRo.DetailView
                     int colWidth = cellWidth(30, 3);
                     int[] rowHeights = new int[4 + ionRows];
                     InitArray(rowHeights, rowH);
-                    atomicData = new CustomTable.TableContents(new int[2] { (int)(colWidth * 2), colWidth }, rowHeights);
+                    atomicData = new CustomTable.TableContents(new int[2] { colWidth * 2, colWidth }, rowHeights);
                     lastRow = atomicData.AddItems(0, 0, AddList.ToArray(), 1);
                 }
                 else
@@ -1026,14 +1026,14 @@ namespace ObtaRo.DetailView
                     int colWidth = cellWidth(30, 3);
                     int[] rowHeights = new int[8 + ionRows];
                     InitArray(rowHeights, rowH);
-                    atomicData = new CustomTable.TableContents(new int[2] { (int)(colWidth * 2), colWidth }, rowHeights);
+                    atomicData = new CustomTable.TableContents(new int[2] { colWidth * 2, colWidth }, rowHeights);
                     lastRow = atomicData.AddItems(0, 0, AddList.ToArray(), 1);
                 }
                 if (ionRows == 2)
                 {
                     // The 8-pixel spacer separates the atomic figures from the ionisation heading
                     // that introduces the table attached below.
-                    atomicData.AddItem(new CustomTable.BlockItem { Height = 8, Width = -1, Background = BackgroundColor }, 0, lastRow++);
+                    atomicData.AddItem(new CustomTable.BlockItem { Height = 8, Width = CustomTable.AutoSize, Background = BackgroundColor }, 0, lastRow++);
                     atomicData.AddItem(DataLabel(GC_XamarinLib.i18n.Translate("atomic.ionisation") + " (" + GC_XamarinLib.i18n.Translate("general.kjm") + ")", "first_ion_e", GC_XamarinLib.i18n.Translate("atomic.ionisation")), 0, lastRow);
                 }
                 atomicData.Padding = DVPadding;
@@ -1069,20 +1069,20 @@ namespace ObtaRo.DetailView
                 // rather than null.
                 for (int i = 0; i <= 7; i++)
                 {
-                    int col = layoutMode == LayoutMode.FourCols ? i : 0;
-                    int row = layoutMode == LayoutMode.FourCols ? 0 : i;
-                    int col2 = layoutMode == LayoutMode.FourCols ? i : 1;
-                    int row2 = layoutMode == LayoutMode.FourCols ? 1 : i;
+                    int labelColumn = layoutMode == LayoutMode.FourCols ? i : 0;
+                    int labelRow = layoutMode == LayoutMode.FourCols ? 0 : i;
+                    int valueColumn = layoutMode == LayoutMode.FourCols ? i : 1;
+                    int valueRow = layoutMode == LayoutMode.FourCols ? 1 : i;
                     string value = element.IonisationPres(i + 1) ?? "";
                     // Alternate rows are striped grey. In FourCols the value row is not striped
                     // because there the index runs across columns rather than rows.
                     ionData.AddItem(new CustomTable.LabelItem
-                    { Text = GC_XamarinLib.i18n.Translate("ordinal." + (i + 1)), Bold = true, BackColor = i % 2 == 1 ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, col, row);
+                    { Text = GC_XamarinLib.i18n.Translate("ordinal." + (i + 1)), Bold = true, BackColor = i % 2 == 1 ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, labelColumn, labelRow);
                     ionData.AddItem(new CustomTable.LabelItem
-                    { Text = value, Bold = false, BackColor = (i % 2 == 1 && layoutMode != LayoutMode.FourCols) ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, col2, row2);
+                    { Text = value, Bold = false, BackColor = (i % 2 == 1 && layoutMode != LayoutMode.FourCols) ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, valueColumn, valueRow);
 
                 }
-                ionData.Padding = 8;
+                ionData.Padding = DVPadding;
                 return new CustomTable(null, false, ElementColor, ionData, 20) { TopPad = 0 };
             }
             return null;
@@ -1118,7 +1118,7 @@ namespace ObtaRo.DetailView
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("bonds.bond"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 0, row);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("bonds.enthalpy") + " (" + GC_XamarinLib.i18n.Translate("bonds.units") + ")", Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 0, row + 1);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("bonds.found"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 0, row + 2);
-                        table.AddItem(new CustomTable.BlockItem { Height = 2, Width = -1, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 3, 2);
+                        table.AddItem(new CustomTable.BlockItem { Height = 2, Width = CustomTable.AutoSize, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 3, 2);
                         table.AddItem(Data(b.bond), 1, row);
                         table.AddItem(Data(b.e_x_y_pres), 1, row + 1);
                         table.AddItem(Data(b.compound_used), 1, row + 2);
@@ -1136,11 +1136,11 @@ namespace ObtaRo.DetailView
                         table.AddItem(Data(b.bond), 0, row);
                         table.AddItem(Data(b.e_x_y_pres), 1, row);
                         table.AddItem(Data(b.compound_used), 2, row);
-                        table.AddItem(new CustomTable.BlockItem { Height = 2, Width = -1, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 1, 3);
+                        table.AddItem(new CustomTable.BlockItem { Height = 2, Width = CustomTable.AutoSize, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 1, 3);
                         row += 2;
                     }
                 }
-                table.Padding = 8;
+                table.Padding = DVPadding;
                 return new CustomTable(GC_XamarinLib.i18n.Translate("panel.bond"), true, ElementColor, table, subtitleSize) { InitiallyHidden = true };
             }
             return null;
@@ -1151,11 +1151,11 @@ namespace ObtaRo.DetailView
             // Gated on its own (Oxidation) level, as the settings offer it apart from Bonds.
             if (UserSettings.Instance.Oxidation > UserMode.Intermediate)
             {
-                List<Elements.Isotope> i = element.GetIsotopes();
+                List<Elements.Isotope> isotopes = element.GetIsotopes();
                 // FourCols needs rows 0 to 2 (states, spacer, headings) plus 2 per isotope. Other
                 // modes need 2 leading rows plus 6 per isotope, with one spare row. With no
                 // isotopes only the states row is needed.
-                int[] heights = layoutMode == LayoutMode.FourCols ? new int[i.Count == 0 ? 1 : i.Count * 2 + 3] : new int[i.Count == 0 ? 1 : i.Count * 6 + 3];
+                int[] heights = layoutMode == LayoutMode.FourCols ? new int[isotopes.Count == 0 ? 1 : isotopes.Count * 2 + 3] : new int[isotopes.Count == 0 ? 1 : isotopes.Count * 6 + 3];
                 int[] columns = layoutMode == LayoutMode.FourCols ? new int[5] : new int[2];
                 InitArray(heights, (int)(fontSize * 1.2));
                 InitArray(columns, layoutMode == LayoutMode.FourCols ? cellWidth(18, 5) : cellWidth(45, 2));
@@ -1168,19 +1168,19 @@ namespace ObtaRo.DetailView
                 {
                     table.AddItem(commonLabel, 0, 0, 2);
                     table.AddItem(Data(element.oxidation_states), 2, 0, 3);
-                    if (i.Count > 0)
+                    if (isotopes.Count > 0)
                     {
                         CustomTable.LabelItem labelModeOfDecay = new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("oxidation.decay"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White };
                         AddGlossary(labelModeOfDecay, "mode_of_decay");
 
-                        table.AddItem(new CustomTable.BlockItem { Height = 8, Width = -1, Background = BackgroundColor }, 0, 1, 5);
+                        table.AddItem(new CustomTable.BlockItem { Height = 8, Width = CustomTable.AutoSize, Background = BackgroundColor }, 0, 1, 5);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("oxidation.isotope"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 0, 2);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("oxidation.mass"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 1, 2);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("oxidation.abundance"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 2, 2);
                         table.AddItem(new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("oxidation.half_life"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White }, 3, 2);
                         table.AddItem(labelModeOfDecay, 4, 2);
                         int row = 3;
-                        foreach (Elements.Isotope isotope in i)
+                        foreach (Elements.Isotope isotope in isotopes)
                         {
                             table.AddItem(Data(isotope.isotope), 0, row);
                             table.AddItem(Data(isotope.atomic_mass), 1, row);
@@ -1189,7 +1189,7 @@ namespace ObtaRo.DetailView
                             table.AddItem(Data(isotope.abundance + (isotope.abundance == "–" ? "" : "%")), 2, row);
                             table.AddItem(Data(isotope.half_life_expanded), 3, row);
                             table.AddItem(Data(isotope.decay_mode), 4, row);
-                            table.AddItem(new CustomTable.BlockItem { Height = 2, Width = -1, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 1, 5);
+                            table.AddItem(new CustomTable.BlockItem { Height = 2, Width = CustomTable.AutoSize, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 1, 5);
                             row += 2;
                         }
                     }
@@ -1198,11 +1198,11 @@ namespace ObtaRo.DetailView
                 {
                     table.AddItem(commonLabel, 0, 0);
                     table.AddItem(Data(element.oxidation_states), 1, 0);
-                    if (i.Count > 0)
+                    if (isotopes.Count > 0)
                     {
-                        table.AddItem(new CustomTable.BlockItem { Height = 8, Width = -1, Background = BackgroundColor }, 0, 1);
+                        table.AddItem(new CustomTable.BlockItem { Height = 8, Width = CustomTable.AutoSize, Background = BackgroundColor }, 0, 1);
                         int row = 2;
-                        foreach (Elements.Isotope isotope in i)
+                        foreach (Elements.Isotope isotope in isotopes)
                         {
                             // A separate label is created per isotope because the same item cannot
                             // sit in several cells.
@@ -1219,12 +1219,12 @@ namespace ObtaRo.DetailView
                             table.AddItem(Data(isotope.abundance + (isotope.abundance == "–" ? "" : "%")), 1, row + 2);
                             table.AddItem(Data(isotope.half_life_expanded), 1, row + 3);
                             table.AddItem(Data(isotope.decay_mode), 1, row + 4);
-                            table.AddItem(new CustomTable.BlockItem { Height = 2, Width = -1, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 5, 2);
+                            table.AddItem(new CustomTable.BlockItem { Height = 2, Width = CustomTable.AutoSize, Background = AppGeneral.HomeBackgroundGrey }, 0, row + 5, 2);
                             row += 6;
                         }
                     }
                 }
-                table.Padding = 8;
+                table.Padding = DVPadding;
                 return new CustomTable(GC_XamarinLib.i18n.Translate("panel.oxidation"), true, ElementColor, table, subtitleSize) { InitiallyHidden = true };
             }
             return null;
@@ -1239,17 +1239,17 @@ namespace ObtaRo.DetailView
             List<List<string>> values = element.GetArrayProperties(field);
             if (values.Count > 0)
             {
-                foreach (List<string> i in values)
+                foreach (List<string> parts in values)
                 {
                     if (value != "")
                         value += "<br>";
                     int j = 0;
-                    foreach (string s in i)
+                    foreach (string s in parts)
                     {
                         if (!string.IsNullOrEmpty(s))
                             value += s + " ";
                         j++;
-                        if (j == i.Count)
+                        if (j == parts.Count)
                             value += units;
                     }
                 }
@@ -1259,7 +1259,6 @@ namespace ObtaRo.DetailView
 
         private bool ShowSupplyRisk(List<Elements.Supply> supply_data)
         {
-            bool shown = false;
             // Only the first supply entry decides whether the whole section appears. Later entries
             // are never checked here.
             if (supply_data.Count > 0 && !supply_data[0].Empty)
@@ -1287,7 +1286,7 @@ namespace ObtaRo.DetailView
                         return true;
                 }
             }
-            return shown;
+            return false;
         }
 
         public List<CustomTable> SupplyRisk()
@@ -1337,7 +1336,7 @@ namespace ObtaRo.DetailView
                     // Width 2000 is wider than any column span, so the divider fills the whole
                     // button row across all supplyData.Count columns.
                     buttonData.AddItem(new CustomTable.BlockItem { Width = 2000, Height = 2, Background = AppGeneral.HomeBackgroundGrey }, 0, 1, supplyData.Count);
-                    buttonData.Padding = 8;
+                    buttonData.Padding = DVPadding;
                     buttonTable = new CustomTable(null, false, ElementColor, buttonData, 20);
                     buttonTable.TopPad = 8;
                     buttonTable.InitiallyHidden = true;
@@ -1347,9 +1346,9 @@ namespace ObtaRo.DetailView
                 List<CustomTable> supplyTables = new List<CustomTable>();
                 foreach (Elements.Supply supply in supplyData)
                 {
-                    CustomTable.TableContents supplyData2 = null;
+                    CustomTable.TableContents supplyContents = null;
                     List<CustomTable.AddHelper> AddList = new List<CustomTable.AddHelper>();
-                    List<CustomTable.AddHelper> AddList2 = new List<CustomTable.AddHelper>();
+                    List<CustomTable.AddHelper> countryAddList = new List<CustomTable.AddHelper>();
                     CustomTable.LabelItem scarcityLabel = DataLabel(GC_XamarinLib.i18n.Translate("supply.scarcity"), "relative_supply_risk");
                     CustomTable.LabelItem crustalLabel = DataLabel(GC_XamarinLib.i18n.Translate("supply.abundance") + " (ppm)", "crustal_abundance", GC_XamarinLib.i18n.Translate("supply.abundance"));
                     CustomTable.LabelItem reserveLabel = DataLabel(GC_XamarinLib.i18n.Translate("supply.reserve_base"), "reserve_dist");
@@ -1386,43 +1385,43 @@ namespace ObtaRo.DetailView
                         // This is the span given to each country row. In FourCols the country list
                         // sits alone in column 2. Otherwise each row spans the two label/value
                         // columns.
-                        int columnWidth = layoutMode == LayoutMode.FourCols ? 1 : 2;
+                        int countrySpan = layoutMode == LayoutMode.FourCols ? 1 : 2;
                         if (supply.country_production.Count > 0)
                         {
-                            AddList2.Add(new CustomTable.AddHelper
+                            countryAddList.Add(new CustomTable.AddHelper
                             {
                                 item = new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("supply.producers"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White },
-                                itemSpan = columnWidth
+                                itemSpan = countrySpan
                             });
                             foreach (string ctry in supply.country_production)
                             {
                                 // Row numbering restarts at 1 for each list and is turned into an
                                 // ordinal key, for example "ordinal.1" then "ordinal.2".
-                                AddList2.Add(new CustomTable.AddHelper { item = Data("<b>" + GC_XamarinLib.i18n.Translate("ordinal." + (row++).ToString()) + "</b> " + ctry), itemSpan = columnWidth });
+                                countryAddList.Add(new CustomTable.AddHelper { item = Data("<b>" + GC_XamarinLib.i18n.Translate("ordinal." + (row++).ToString()) + "</b> " + ctry), itemSpan = countrySpan });
                             }
                             // A spacer of one text line separates the producers list from the
                             // mined list.
-                            AddList2.Add(new CustomTable.AddHelper { item = new CustomTable.BlockItem { Background = BackgroundColor, Height = fontSize, Width = 1 }, itemSpan = columnWidth });
+                            countryAddList.Add(new CustomTable.AddHelper { item = new CustomTable.BlockItem { Background = BackgroundColor, Height = fontSize, Width = 1 }, itemSpan = countrySpan });
                         }
                         if (supply.country_mined.Count > 0)
                         {
-                            AddList2.Add(new CustomTable.AddHelper
+                            countryAddList.Add(new CustomTable.AddHelper
                             {
                                 item = new CustomTable.LabelItem { Text = GC_XamarinLib.i18n.Translate("supply.mined"), Bold = true, BackColor = AppGeneral.HomeBackgroundGrey, Size = fontSize, LabelColor = Color.White },
-                                itemSpan = columnWidth
+                                itemSpan = countrySpan
                             });
                             row = 1;
                             foreach (string ctry in supply.country_mined)
                             {
-                                AddList2.Add(new CustomTable.AddHelper { item = Data("<b>" + GC_XamarinLib.i18n.Translate("ordinal." + (row++).ToString()) + "</b> " + ctry), itemSpan = columnWidth });
+                                countryAddList.Add(new CustomTable.AddHelper { item = Data("<b>" + GC_XamarinLib.i18n.Translate("ordinal." + (row++).ToString()) + "</b> " + ctry), itemSpan = countrySpan });
                             }
                         }
                         // Outside FourCols the country rows are appended below the figures. In
-                        // FourCols they stay in AddList2 and are placed in their own column.
+                        // FourCols they stay in countryAddList and are placed in their own column.
                         if (layoutMode != LayoutMode.FourCols)
                         {
-                            AddList.AddRange(AddList2);
-                            AddList2.Clear();
+                            AddList.AddRange(countryAddList);
+                            countryAddList.Clear();
                         }
                     }
 
@@ -1451,33 +1450,33 @@ namespace ObtaRo.DetailView
                         int colWidth = cellWidth(10, 9);
                         // In FourCols the two lists are laid out side by side in different
                         // columns, so the table needs as many rows as the longer one.
-                        int[] elementHeights = new int[Math.Max(AddList.Count, AddList2.Count)];
+                        int[] elementHeights = new int[Math.Max(AddList.Count, countryAddList.Count)];
                         InitArray(elementHeights, (int)(fontSize * 1.5));
-                        supplyData2 = new CustomTable.TableContents(new int[3] { colWidth * 3, colWidth * 3, colWidth * 4 }, elementHeights);
-                        supplyData2.Padding = DVPadding;
-                        supplyData2.AddItems(0, 0, AddList.ToArray(), 1);
-                        supplyData2.AddItems(2, 0, AddList2.ToArray(), 1);
+                        supplyContents = new CustomTable.TableContents(new int[3] { colWidth * 3, colWidth * 3, colWidth * 4 }, elementHeights);
+                        supplyContents.Padding = DVPadding;
+                        supplyContents.AddItems(0, 0, AddList.ToArray(), 1);
+                        supplyContents.AddItems(2, 0, countryAddList.ToArray(), 1);
                     }
                     else if (layoutMode == LayoutMode.TwoCols)
                     {
                         int colWidth = cellWidth(45, 2);
                         int[] elementHeights = new int[AddList.Count];
                         InitArray(elementHeights, (int)(fontSize * 1.5));
-                        supplyData2 = new CustomTable.TableContents(new int[2] { colWidth, colWidth }, elementHeights);
-                        supplyData2.Padding = DVPadding;
-                        supplyData2.AddItems(0, 0, AddList.ToArray(), 1);
+                        supplyContents = new CustomTable.TableContents(new int[2] { colWidth, colWidth }, elementHeights);
+                        supplyContents.Padding = DVPadding;
+                        supplyContents.AddItems(0, 0, AddList.ToArray(), 1);
                     }
                     else if (layoutMode == LayoutMode.OneCol)
                     {
                         int colWidth = cellWidth(90, 1);
                         int[] elementHeights = new int[AddList.Count];
                         InitArray(elementHeights, (int)(fontSize * 1.5));
-                        supplyData2 = new CustomTable.TableContents(new int[1] { colWidth }, elementHeights);
-                        supplyData2.Padding = DVPadding;
-                        supplyData2.AddItems(0, 0, AddList.ToArray(), 1);
+                        supplyContents = new CustomTable.TableContents(new int[1] { colWidth }, elementHeights);
+                        supplyContents.Padding = DVPadding;
+                        supplyContents.AddItems(0, 0, AddList.ToArray(), 1);
                     }
-                    supplyData2.removeEmptyRows();
-                    CustomTable t = new CustomTable(null, false, ElementColor, supplyData2, 20);
+                    supplyContents.removeEmptyRows();
+                    CustomTable t = new CustomTable(null, false, ElementColor, supplyContents, 20);
                     t.InitiallyHidden = true;
                     t.TopPad = 0;
                     result.Add(t);
@@ -1495,17 +1494,17 @@ namespace ObtaRo.DetailView
                     {
                         button.Click += (item) =>
                         {
-                            int i2 = 0;
+                            int tableIndex = 0;
                             List<CustomTable> hides = new List<CustomTable>();
                             foreach (CustomTable supplyTable in supplyTables)
                             {
                                 // Tag holds the button's index in supplyData, and supplyTables was
                                 // filled in that same order. Button j therefore shows table j.
-                                if (button.Tag == i2)
+                                if (button.Tag == tableIndex)
                                     supplyTable.Shown = true;
                                 else
                                     hides.Add(supplyTable);
-                                i2++;
+                                tableIndex++;
                             }
                             // Hiding runs after the matching table has been shown, so there is no
                             // moment where no country table is visible.
@@ -1605,11 +1604,11 @@ namespace ObtaRo.DetailView
                     return null;
 
                 string gpa = " (" + GC_XamarinLib.i18n.Translate("general.gpa") + ")";
-                string units2 = " (" + GC_XamarinLib.i18n.Translate("general.jkm") + ")";
+                string jkm = " (" + GC_XamarinLib.i18n.Translate("general.jkm") + ")";
 
                 CustomTable.TableContents pressureData = null;
                 List<CustomTable.AddHelper> AddList = new List<CustomTable.AddHelper>();
-                AddList.Add(new CustomTable.AddHelper { label = DataLabel(GC_XamarinLib.i18n.Translate("pressure.mhc") + units2, "shc", GC_XamarinLib.i18n.Translate("pressure.mhc")), item = Data(GetMultipleValue("specific_heat_capacity", "")) });
+                AddList.Add(new CustomTable.AddHelper { label = DataLabel(GC_XamarinLib.i18n.Translate("pressure.mhc") + jkm, "shc", GC_XamarinLib.i18n.Translate("pressure.mhc")), item = Data(GetMultipleValue("specific_heat_capacity", "")) });
                 AddList.Add(new CustomTable.AddHelper { label = DataLabel(GC_XamarinLib.i18n.Translate("pressure.shear") + gpa, "shear_modulus", GC_XamarinLib.i18n.Translate("pressure.shear")), item = Data(GetMultipleValue("shear_modulus", "")) });
                 AddList.Add(new CustomTable.AddHelper { label = DataLabel(GC_XamarinLib.i18n.Translate("pressure.young") + gpa, "youngs_modulus", GC_XamarinLib.i18n.Translate("pressure.young")), item = Data(GetMultipleValue("youngs_modulus", "")) });
                 AddList.Add(new CustomTable.AddHelper { label = DataLabel(GC_XamarinLib.i18n.Translate("pressure.bulk") + gpa, "bulk_modulus", GC_XamarinLib.i18n.Translate("pressure.bulk")), item = Data(GetMultipleValue("bulk_modulus", "")) });
@@ -1653,7 +1652,7 @@ namespace ObtaRo.DetailView
                 pressureData.Padding = DVPadding;
                 // The spacer goes after the last data row, so the vapour label follows it on
                 // lastRow.
-                pressureData.AddItem(new CustomTable.BlockItem { Height = 8, Width = -1, Background = BackgroundColor }, 0, lastRow++);  // vertical space
+                pressureData.AddItem(new CustomTable.BlockItem { Height = 8, Width = CustomTable.AutoSize, Background = BackgroundColor }, 0, lastRow++);  // vertical space
 
                 if (element.HasVapourPres())
                 {
@@ -1696,14 +1695,14 @@ namespace ObtaRo.DetailView
                 // K, so the values shown are for 400 to 2400 K.
                 for (int i = 200; i <= 2400; i += 200)
                 {
-                    int col = layoutMode == LayoutMode.FourCols ? row : 0;
-                    int row2 = layoutMode == LayoutMode.FourCols ? 0 : row;
-                    int col2 = layoutMode == LayoutMode.FourCols ? row : 1;
-                    int row3 = layoutMode == LayoutMode.FourCols ? 1 : row;
+                    int labelColumn = layoutMode == LayoutMode.FourCols ? row : 0;
+                    int labelRow = layoutMode == LayoutMode.FourCols ? 0 : row;
+                    int valueColumn = layoutMode == LayoutMode.FourCols ? row : 1;
+                    int valueRow = layoutMode == LayoutMode.FourCols ? 1 : row;
                     if (row == 0)
                     {
-                        vapourData.AddItem(DataLabel(GC_XamarinLib.i18n.Translate("pressure.temp") + " (" + UserSettings.Instance.TempSymbol + ")"), col, row2);
-                        vapourData.AddItem(DataLabel(GC_XamarinLib.i18n.Translate("pressure.pressure") + " (Pa)"), col2, row3);
+                        vapourData.AddItem(DataLabel(GC_XamarinLib.i18n.Translate("pressure.temp") + " (" + UserSettings.Instance.TempSymbol + ")"), labelColumn, labelRow);
+                        vapourData.AddItem(DataLabel(GC_XamarinLib.i18n.Translate("pressure.pressure") + " (Pa)"), valueColumn, valueRow);
                     }
                     else
                     {
@@ -1711,13 +1710,13 @@ namespace ObtaRo.DetailView
                         // Temperatures are stored in kelvin and converted to the user's unit for
                         // display, with no decimals.
                         vapourData.AddItem(new CustomTable.LabelItem
-                        { Text = UserSettings.Instance.KelvinToCurrentMode(i).ToString("F0"), Bold = true, BackColor = row % 2 == 1 ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, col, row2);
+                        { Text = UserSettings.Instance.KelvinToCurrentMode(i).ToString("F0"), Bold = true, BackColor = row % 2 == 1 ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, labelColumn, labelRow);
                         vapourData.AddItem(new CustomTable.LabelItem
-                        { Text = value, Bold = false, BackColor = (row % 2 == 1 && layoutMode != LayoutMode.FourCols) ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, col2, row3);
+                        { Text = value, Bold = false, BackColor = (row % 2 == 1 && layoutMode != LayoutMode.FourCols) ? AppGeneral.HomeBackgroundGrey : BackgroundColor, Size = fontSize, LabelColor = Color.White }, valueColumn, valueRow);
                     }
                     row++;
                 }
-                vapourData.Padding = 8;
+                vapourData.Padding = DVPadding;
                 return new CustomTable(null, false, ElementColor, vapourData, 20) { TopPad = 0 };
             }
             return null;
@@ -1740,7 +1739,7 @@ namespace ObtaRo.DetailView
                 LabelColor = (Color)color,
                 Bold = bold,
                 Size = size,
-                Height = -1
+                Height = CustomTable.AutoSize
             };
         }
 
@@ -1773,7 +1772,7 @@ namespace ObtaRo.DetailView
         /// </summary>
         public CustomTable.Blank Blank()
         {
-            return new CustomTable.Blank() { Text = "", Size = fontSize, Height = -1 };
+            return new CustomTable.Blank() { Text = "", Size = fontSize, Height = CustomTable.AutoSize };
         }
     }
 }
