@@ -54,9 +54,9 @@ namespace ObtaRo
             RegularFont = regularFont;
             LargeHeading = headingFont.WithSize(headingFont.FontSize * 1.4);
 
-            // On a usable height of 1400, TopIndent is 10. It serves as both the gap between
+            // On a usable height of 1400, margin is 10. It serves as both the gap between
             // buttons and the screen margin.
-            double TopIndent = AppGeneral.Instance.UsableHeight / 140;
+            double margin = AppGeneral.Instance.UsableHeight / 140;
             // iPhone layouts place the top buttons at a fixed 20 instead of AppGeneral.TopIndent.
             bool offsetTop = ((AppGeneral.Instance.Device == DeviceType.Phone) && (Device.OS == TargetPlatform.iOS));
 
@@ -97,7 +97,7 @@ namespace ObtaRo
             Cross = new SelectorButton("home", buttonWidth);
             Cross.A11y = i18n.Translate("buttons.home");
             Cross.BackgroundColor = AppGeneral.HomeBackgroundGrey;
-            MainScreen.Children.Add(Cross, RelativeConstraint.layout_align_parent_right(buttonWidth, TopIndent), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
+            MainScreen.Children.Add(Cross, RelativeConstraint.layout_align_parent_right(buttonWidth, margin), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
             Cross.Clicked += delegate
             {
                 CloseExplorer();
@@ -106,7 +106,7 @@ namespace ObtaRo
             Back = new SelectorButton("arrowBack", buttonWidth);
             Back.A11y = i18n.Translate("buttons.back");
             Back.BackgroundColor = AppGeneral.HomeBackgroundGrey;
-            MainScreen.Children.Add(Back, Constraint.Constant(TopIndent), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
+            MainScreen.Children.Add(Back, Constraint.Constant(margin), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
             Back.Clicked += delegate
             {
                 CloseExplorer();
@@ -133,7 +133,7 @@ namespace ObtaRo
             var newLarger = new SelectorButton("FontLarger", buttonWidth);
             newLarger.BackgroundColor = AppGeneral.HomeBackgroundGrey;
             newLarger.A11y = i18n.Translate("buttons.bigger");
-            MainScreen.Children.Add(newLarger, RelativeConstraint.layout_toRightOf(Back, TopIndent), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
+            MainScreen.Children.Add(newLarger, RelativeConstraint.layout_toRightOf(Back, margin), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
             newLarger.Clicked += delegate
             {
                 UpdateDetailViewSize(DetailViewInner.GridSize.Large);
@@ -142,7 +142,7 @@ namespace ObtaRo
             var newSmaller = new SelectorButton("FontSmaller", buttonWidth);
             newSmaller.A11y = i18n.Translate("buttons.smaller");
             newSmaller.BackgroundColor = AppGeneral.HomeBackgroundGrey;
-            MainScreen.Children.Add(newSmaller, RelativeConstraint.layout_toRightOf(newLarger, TopIndent), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
+            MainScreen.Children.Add(newSmaller, RelativeConstraint.layout_toRightOf(newLarger, margin), Constraint.Constant(offsetTop ? 20 : AppGeneral.TopIndent), Constraint.Constant(buttonWidth), Constraint.Constant(buttonWidth));
             newSmaller.Clicked += delegate
             {
                 UpdateDetailViewSize(DetailViewInner.GridSize.Small);
@@ -153,7 +153,7 @@ namespace ObtaRo
             double topMenuHeight = (offsetTop ? 20 : AppGeneral.TopIndent) + buttonWidth + 2;
             // On tablets, the content is inset on every side by a tile width plus two margins,
             // leaving room for the neighbour tiles around it.
-            double contentIndent = TopIndent + buttonSplit + TopIndent;
+            double contentIndent = margin + buttonSplit + margin;
 
             ContentBorder = new RelativeLayout();
             ContentBorder.BackgroundColor = BorderColour;
@@ -167,7 +167,7 @@ namespace ObtaRo
                 MainScreen.Children.Add(ContentBorder, Constraint.Constant(contentIndent), Constraint.Constant(contentIndent), RelativeConstraint.layout_match_parent_width(2 * contentIndent), RelativeConstraint.layout_match_parent_height(2 * contentIndent));
             }
 
-            double contentSize = 1;
+            double borderWidth = 1;
 
             // One DetailViewInner is shared by every explorer instance. Each explorer attaches its
             // ViewComplete and swipe handlers when it opens (SetElement) and detaches them when it
@@ -182,7 +182,7 @@ namespace ObtaRo
             Content.SetParent(this);
             // A 1-unit inset on each side, so the border colour shows as a thin frame around the
             // content.
-            ContentBorder.Children.Add(Content, Constraint.Constant(contentSize), Constraint.Constant(contentSize), RelativeConstraint.layout_match_parent_width(2 * contentSize), RelativeConstraint.layout_match_parent_height(2 * contentSize));
+            ContentBorder.Children.Add(Content, Constraint.Constant(borderWidth), Constraint.Constant(borderWidth), RelativeConstraint.layout_match_parent_width(2 * borderWidth), RelativeConstraint.layout_match_parent_height(2 * borderWidth));
 
             Content.TwoFingerEvents = true;
 
@@ -217,10 +217,10 @@ namespace ObtaRo
             }
             else
             {
-                MainScreen.Children.Add(UpWidget, RelativeConstraint.layout_centerInParentWidth(buttonSplit), Constraint.Constant(TopIndent), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
-                MainScreen.Children.Add(DownWidget, RelativeConstraint.layout_centerInParentWidth(buttonSplit), RelativeConstraint.layout_align_parent_bottom(TopIndent + buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
-                MainScreen.Children.Add(LeftWidget, Constraint.Constant(TopIndent), RelativeConstraint.layout_centerInParentHeight(buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
-                MainScreen.Children.Add(RightWidget, RelativeConstraint.layout_align_parent_right(TopIndent + buttonSplit), RelativeConstraint.layout_centerInParentHeight(buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
+                MainScreen.Children.Add(UpWidget, RelativeConstraint.layout_centerInParentWidth(buttonSplit), Constraint.Constant(margin), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
+                MainScreen.Children.Add(DownWidget, RelativeConstraint.layout_centerInParentWidth(buttonSplit), RelativeConstraint.layout_align_parent_bottom(margin + buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
+                MainScreen.Children.Add(LeftWidget, Constraint.Constant(margin), RelativeConstraint.layout_centerInParentHeight(buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
+                MainScreen.Children.Add(RightWidget, RelativeConstraint.layout_align_parent_right(margin + buttonSplit), RelativeConstraint.layout_centerInParentHeight(buttonSplit), Constraint.Constant(buttonSplit), Constraint.Constant(buttonSplit));
             }
 
             // The mini map keeps a 2:1 ratio. On a usable height of 800, it is 200 by 100.

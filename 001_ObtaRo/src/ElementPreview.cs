@@ -123,13 +123,13 @@ namespace ObtaRo
             Children.Add(LargeWidget, Constraint.Constant(5), Constraint.Constant(5), Constraint.RelativeToParent(parent => { return parent.Height - Indent; }), Constraint.RelativeToParent(parent => { return parent.Height - Indent; }));
             LargeWidget.Clicked += HandleClickedDetails;
 
-            PlayButton = new SelectorButton("play.png", 30, null, true);
+            PlayButton = new SelectorButton("play.png", AppGeneral.PhoneButton, null, true);
             PlayButton.A11y = i18n.Translate("buttons.play");
             // This local shadows the PodcastButton field, which is then assigned from it below so
             // SetElement can toggle its visibility.
-            SelectorButton PodcastButton = new SelectorButton("podcast.png", 30, null, true);
+            SelectorButton PodcastButton = new SelectorButton("podcast.png", AppGeneral.PhoneButton, null, true);
             PodcastButton.A11y = i18n.Translate("buttons.audio");
-            SelectorButton ExpandButton = new SelectorButton("expand.png", 30, null, false);
+            SelectorButton ExpandButton = new SelectorButton("expand.png", AppGeneral.PhoneButton, null, false);
             ExpandButton.A11y = i18n.Translate("buttons.detail");
 
             PlayButton.SetOverrideInactiveBackgroundColour(Color.Transparent);
@@ -143,9 +143,9 @@ namespace ObtaRo
 
             // Buttons are 30 wide with no height constraint; each sits below the previous one to
             // form a column on the right.
-            Children.Add(PlayButton, RelativeConstraint.layout_align_parent_right(30, 2.5), RelativeConstraint.layout_alignTop(LargeWidget, iPhone ? 15: 0), Constraint.Constant(30), null);
-            Children.Add(PodcastButton, RelativeConstraint.layout_alignLeft(PlayButton), RelativeConstraint.layout_below(PlayButton, iPhone ? 1: 5), Constraint.Constant(30), null);
-            Children.Add(ExpandButton, RelativeConstraint.layout_alignLeft(PlayButton), RelativeConstraint.layout_below(PodcastButton, iPhone ? 1 : 5), Constraint.Constant(30), null);
+            Children.Add(PlayButton, RelativeConstraint.layout_align_parent_right(AppGeneral.PhoneButton, 2.5), RelativeConstraint.layout_alignTop(LargeWidget, iPhone ? 15: 0), Constraint.Constant(AppGeneral.PhoneButton), null);
+            Children.Add(PodcastButton, RelativeConstraint.layout_alignLeft(PlayButton), RelativeConstraint.layout_below(PlayButton, iPhone ? 1: 5), Constraint.Constant(AppGeneral.PhoneButton), null);
+            Children.Add(ExpandButton, RelativeConstraint.layout_alignLeft(PlayButton), RelativeConstraint.layout_below(PodcastButton, iPhone ? 1 : 5), Constraint.Constant(AppGeneral.PhoneButton), null);
             ExpandButton.Clicked += HandleClickedDetails;
 
             Image1 = new Image { BackgroundColor = AppGeneral.ButtonBackgroundGrey };
@@ -345,18 +345,18 @@ namespace ObtaRo
             foreach (string button in buttonOrder) 
             {
                 // Buttons are 43 high, or 32.25 on Android.
-                double h2 = 43 * (Device.OS == TargetPlatform.Android ? 0.75 : 1);
+                double buttonSize = AppGeneral.TabletButton * (Device.OS == TargetPlatform.Android ? 0.75 : 1);
                 SelectorButton sb;
                 if (button.Equals("play"))
                 {
-                    PlayButton = new SelectorButton(button + ".png", h2, null, true);
+                    PlayButton = new SelectorButton(button + ".png", buttonSize, null, true);
                     sb = PlayButton;
                     sb.A11y = i18n.Translate("buttons.play");
                 } else
                 {
                     // Only the podcast button gets true for the fourth argument, like play; expand
                     // gets false, as on the phone.
-                    sb = new SelectorButton(button + ".png", h2, null, button.Equals("podcast"));
+                    sb = new SelectorButton(button + ".png", buttonSize, null, button.Equals("podcast"));
                     sb.A11y = i18n.Translate(button.Equals("podcast") ? "buttons.audio" : "buttons.detail");
                 }
                 sb.SetOverrideInactiveBackgroundColour(Color.Transparent);
@@ -367,21 +367,21 @@ namespace ObtaRo
                     {
                         // The first Android button is aligned to the title's top at the right
                         // edge; later ones are placed left of the previous button.
-                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(h2, Indent), RelativeConstraint.layout_alignTop(Title), Constraint.Constant(h2), null);
+                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(buttonSize, Indent), RelativeConstraint.layout_alignTop(Title), Constraint.Constant(buttonSize), null);
                     }
                     else
                     {
-                        Children.Add(sb, RelativeConstraint.layout_toLeftOf(lastButton, h2, Indent), RelativeConstraint.layout_alignTop(lastButton), Constraint.Constant(h2), null);
+                        Children.Add(sb, RelativeConstraint.layout_toLeftOf(lastButton, buttonSize, Indent), RelativeConstraint.layout_alignTop(lastButton), Constraint.Constant(buttonSize), null);
                     }
                 } else
                 {
                     if (lastButton == null)
                     {
-                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(h2, Indent), Constraint.Constant(25), Constraint.Constant(h2), null);
+                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(buttonSize, Indent), Constraint.Constant(25), Constraint.Constant(buttonSize), null);
                     }
                     else
                     {
-                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(h2, Indent), RelativeConstraint.layout_below(lastButton, Indent), Constraint.Constant(h2), null);
+                        Children.Add(sb, RelativeConstraint.layout_align_parent_right(buttonSize, Indent), RelativeConstraint.layout_below(lastButton, Indent), Constraint.Constant(buttonSize), null);
                     }
                 }
 

@@ -69,11 +69,11 @@ namespace ObtaRo
 
 			SettingsController.Instance ().RegisterClient (this);
 
-			// The top 18% of the frame is reserved above the table. The same value later sets the
-			// band height used to centre ClearAll.
-			double top = MainFrameHeight * 0.18;
+			// The two f-block rows take a band 18% of the frame high at the table's bottom. The same
+			// value later sets the band height used to centre ClearAll.
+			double period89Height = MainFrameHeight * 0.18;
 
-			Table = new PeriodicTable(MainFrameWidth, CalculateTableHeight(), top);
+			Table = new PeriodicTable(MainFrameWidth, CalculateTableHeight(), period89Height);
 
 			Temperature = new SliderControl (TextColour, Heading, Regular, AppGeneral.DeviceType.Phone, Overlays);
 
@@ -158,12 +158,10 @@ namespace ObtaRo
 			ClearAll.IsVisible = false;
 			ClearAll.BackgroundColor = AppGeneral.ButtonSelected;
 
-			double topBarHeight = top;
-
 			// ClearAll sits right-aligned, one group wide. It is centred vertically in a band of
-			// height `top` that ends just above the temperature container.
+			// height `period89Height` that ends just above the temperature container.
 			var clearAllBounds = new Rectangle (MainFrameWidth - Calculate2GroupWidth(),
-				MainFrameHeight - CalculateTemperatureContainerHeight() - topBarHeight + (topBarHeight - ClearAll.RequiredHeight()) /2,
+				MainFrameHeight - CalculateTemperatureContainerHeight() - period89Height + (period89Height - ClearAll.RequiredHeight()) /2,
 				Calculate2GroupWidth(),
 				ClearAll.RequiredHeight());
 
@@ -462,14 +460,14 @@ namespace ObtaRo
 		/// gives 40 minus the padding.
 		/// </summary>
 		double Calculate2GroupWidth() {
-			return MainFrameWidth * (2.0 / 18.0) - PeriodicTable.HorizontalPadding(MainFrameWidth);
+			return MainFrameWidth * (2.0 / PeriodicTableHelper.GroupMax) - PeriodicTable.HorizontalPadding(MainFrameWidth);
 		}
 
 		/// <summary>
 		/// Ten of the 18 columns. For example, a width of 360 gives 200.
 		/// </summary>
 		double Calculate10GroupWidth() {
-			return MainFrameWidth *  (10.0 / 18.0);
+			return MainFrameWidth *  (10.0 / PeriodicTableHelper.GroupMax);
 		}
 
 		double CalculatePreviewHeight() {
@@ -540,7 +538,7 @@ namespace ObtaRo
 					int group = (int)filters.Setting;
 					// Group settings of 19 and above are treated as periods rather than groups and
 					// are shown with the period preview.
-					if (group >= 19) {
+					if (group >= (int)Classification.Period.Lanthanides) {
 						showPeriod = true;
 						PreviewPeriod.SetPeriod ((Classification.Period)filters.Setting);
 					}

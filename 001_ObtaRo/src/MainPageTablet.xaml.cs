@@ -108,7 +108,7 @@ namespace ObtaRo
 			MainFrame.Children.Add(Tds, new Rectangle(0, AppGeneral.TopIndent, Calculate2GroupWidth(), Classification.MinimumRequiredHeight(Heading, Regular)));
 			// Places the temp/group/history widget just below the 7/9 main block of the table, in
 			// the left two-column strip. It takes two thirds of the height reserved for it.
-			MainFrame.Children.Add(TGH, new Rectangle(0, CalculateTableY() + CalculateTableHeight1() + 8, Calculate2GroupWidth(), CalculateTempGroupHistoryHeight() * 2 / 3));
+			MainFrame.Children.Add(TGH, new Rectangle(0, CalculateTableY() + CalculateTableHeight1() + VerticalPadding, Calculate2GroupWidth(), CalculateTempGroupHistoryHeight() * 2 / 3));
 
 			// A null newSelection means the radio group now has nothing selected. The plus and
 			// minus buttons are hidden so they cannot step a slider that has no type.
@@ -136,9 +136,9 @@ namespace ObtaRo
 
             // The right-hand two-column strip, level with TGH below the main table block. Clear
             // all only shows once a filter is set.
-            var tgHistoryRect = new Rectangle(MainFrameWidth - Calculate2GroupWidth(), CalculateTableY() + CalculateTableHeight1() + VerticalPadding, Calculate2GroupWidth(), ClearAll.RequiredHeight());
+            var clearAllRect = new Rectangle(MainFrameWidth - Calculate2GroupWidth(), CalculateTableY() + CalculateTableHeight1() + VerticalPadding, Calculate2GroupWidth(), ClearAll.RequiredHeight());
 
-			MainFrame.Children.Add(ClearAll, tgHistoryRect);
+			MainFrame.Children.Add(ClearAll, clearAllRect);
 
 			ClearAll.Clicked += (sender, e) => 
 			{				
@@ -158,11 +158,11 @@ namespace ObtaRo
             };
 
             // On iOS the classification widget is pinned 20 from the top rather than at TopIndent.
-            var cfy = Device.OS == TargetPlatform.iOS ? 20 : (double)AppGeneral.TopIndent;
+            var classificationY = Device.OS == TargetPlatform.iOS ? 20 : AppGeneral.TopIndent;
 
 
 			var classification = new Classification(TextColour, Heading, Regular);
-            MainFrame.Children.Add(classification, new Rectangle(MainFrameWidth - Calculate6GroupWidth(), cfy, Calculate6GroupWidth(), Classification.MinimumRequiredHeight(Heading, Regular)));
+            MainFrame.Children.Add(classification, new Rectangle(MainFrameWidth - Calculate6GroupWidth(), classificationY, Calculate6GroupWidth(), Classification.MinimumRequiredHeight(Heading, Regular)));
 
 			// Instantiate the big element info preview
 			Preview = new ElementPreview(FullScreenOverlays, Overlays, TextColour, Heading, Regular);
@@ -597,24 +597,24 @@ namespace ObtaRo
         {
             // The table is treated as 18 columns. With a width of 900 and padding p, two columns
             // give 100 - p.
-            return (MainFrameWidth * 2 / 18) - PeriodicTable.HorizontalPadding(MainFrameWidth);
+            return (MainFrameWidth * 2 / PeriodicTableHelper.GroupMax) - PeriodicTable.HorizontalPadding(MainFrameWidth);
         }
 
         private double Calculate6GroupWidth()
         {
             // Six columns subtract only half the padding. With a width of 900 and padding p this
             // gives 300 - p/2.
-            return (MainFrameWidth * 6 / 18) - PeriodicTable.HorizontalPadding(MainFrameWidth) /2 ;
+            return (MainFrameWidth * 6 / PeriodicTableHelper.GroupMax) - PeriodicTable.HorizontalPadding(MainFrameWidth) /2 ;
         }
 
         private double Calculate5GroupWidth()
         {
-            return (MainFrameWidth * 5 / 18) - PeriodicTable.HorizontalPadding(MainFrameWidth);
+            return (MainFrameWidth * 5 / PeriodicTableHelper.GroupMax) - PeriodicTable.HorizontalPadding(MainFrameWidth);
         }
 
         private double Calculate10GroupWidth()
         {
-            return MainFrameWidth * 10 / 18;
+            return MainFrameWidth * 10 / PeriodicTableHelper.GroupMax;
         }
 
 		/// <summary>
@@ -653,12 +653,12 @@ namespace ObtaRo
 		{
 			// This is the space from the top of the frame down to the top of the TGH band.
 			double availableHeight = CalculateTableY() + CalculateTableHeight() - CalculateTempGroupHistoryHeight();
-			double minTempGroupAndHistory = Classification.MinimumRequiredHeight(Heading, Regular);
-			double heightLeft = availableHeight - minTempGroupAndHistory;
+			double minClassificationHeight = Classification.MinimumRequiredHeight(Heading, Regular);
+			double heightLeft = availableHeight - minClassificationHeight;
 			// The preview keeps the classification minimum plus 3/7 of whatever space is left. For
 			// example, an available height of 400 with a minimum of 120 gives 120 + 280 × 3/7 =
 			// 240.
-			return minTempGroupAndHistory + heightLeft * 3 / 7;
+			return minClassificationHeight + heightLeft * 3 / 7;
 		}
 
         /// <summary>
@@ -717,7 +717,7 @@ namespace ObtaRo
 
                 // Values of 19 and above are read as periods, cast from the same Setting value,
                 // and show the period preview rather than a group.
-                if (group >= 19)
+                if (group >= (int)Classification.Period.Lanthanides)
                 {
                     previewPeriodVisible = true;
                     PreviewPeriod.SetPeriod((Classification.Period)filters.Setting);

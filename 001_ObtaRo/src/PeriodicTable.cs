@@ -143,8 +143,8 @@ namespace ObtaRo
         /// </summary>
         public static double HorizontalPadding(double width)
         {
-            double mtileWidth = width / 18.0;
-            return Math.Max(1.0, mtileWidth / 10.0) * 18.0 / 17.0;
+            double mtileWidth = width / PeriodicTableHelper.GroupMax;
+            return Math.Max(1.0, mtileWidth / 10.0) * PeriodicTableHelper.GroupMax / 17.0;
         }
     }
 }
