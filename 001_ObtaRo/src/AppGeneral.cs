@@ -164,8 +164,7 @@ namespace ObtaRo
 
 			foreach (var bonds in TorratiaData.Instance ().Connection().Query<Bonds> (sqlQuery)) 
 			{
-				var bondsJson = JsonConvert.DeserializeObject (bonds.body);
-				var bondsList = (JArray)bondsJson;
+				var bondsList = (JArray)JsonConvert.DeserializeObject (bonds.body);
 
 				foreach (var obj in bondsList) 
 				{

@@ -20,13 +20,13 @@ namespace ObtaRo
 		public Blocks(Color textColour, Font headingFont, Font buttonFont, bool oneRow)
 		{
 			this.oneRow = oneRow;
-			Label l1 = new LabelPlus
+			Label headingLabel = new LabelPlus
 			{
 				Text = GC_XamarinLib.i18n.Translate("factbox.block"),
 				Font = headingFont,
 				TextColor = textColour
 			};
-			Children.Add(l1, Constraint.Constant(0), Constraint.Constant(0));
+			Children.Add(headingLabel, Constraint.Constant(0), Constraint.Constant(0));
 
 			SelectorButton[] buttons = new SelectorButton[4];
 			for (int i = 0; i < buttons.Length; i++)
@@ -37,7 +37,7 @@ namespace ObtaRo
 				bool newRow = i == 0 || (!oneRow && i == 2);
 				Children.Add(buttons[i],
 					newRow ? Constraint.Constant(0) : GC_XamarinLib.RelativeConstraint.layout_toRightOf(buttons[i - 1], 2),
-					i == 0 ? GC_XamarinLib.RelativeConstraint.layout_below(l1, 5) : newRow ? GC_XamarinLib.RelativeConstraint.layout_below(buttons[0], 2) : GC_XamarinLib.RelativeConstraint.layout_alignTop(buttons[i - 1]),
+					i == 0 ? GC_XamarinLib.RelativeConstraint.layout_below(headingLabel, 5) : newRow ? GC_XamarinLib.RelativeConstraint.layout_below(buttons[0], 2) : GC_XamarinLib.RelativeConstraint.layout_alignTop(buttons[i - 1]),
 					ButtonWidth());
 			}
 

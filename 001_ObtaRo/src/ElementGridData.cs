@@ -91,14 +91,14 @@ namespace ObtaRo
         public ElementGridData(int atomic_number)
         {
             this.atomic_number = atomic_number;
-            this.db = ((ObtaRo.TorratiaData)TorratiaData.Instance()).Connection();
+            this.db = TorratiaData.Instance().Connection();
             this.FetchData();
         }
 
         private void FetchData()
         {
             var fields = new List<String>();
-            var sourceFields = new Dictionary<String, PropertyInfo>();
+            var destProps = new Dictionary<String, PropertyInfo>();
             foreach (var prop in this.GetType().GetRuntimeProperties())
             {
                 // The property name is used directly as the SQL column name, so every DB-marked
@@ -106,22 +106,22 @@ namespace ObtaRo
                 if (prop.GetCustomAttributes(typeof(DB), true).Count() == 1)
                 {
                     fields.Add(prop.Name);
-                    sourceFields.Add(prop.Name, prop);
+                    destProps.Add(prop.Name, prop);
                 }
             }
             String fieldsString = String.Join(",", fields);
             // The atomic number is passed as a parameter. Only the field list is spliced into the
             // SQL text.
-            var obj = db.Query<Elements>("SELECT " + fieldsString + " FROM elements WHERE atomic_number = ?", this.atomic_number);
+            var data = db.Query<Elements>("SELECT " + fieldsString + " FROM elements WHERE atomic_number = ?", this.atomic_number);
             // When no row or more than one row matches, the properties keep their defaults: 0 for
             // numbers and null for strings.
-            if (obj.Count() == 1)
+            if (data.Count() == 1)
             {
-                Elements el = obj.ElementAt(0);
+                Elements el = data.ElementAt(0);
                 foreach (String field in fields)
                 {
                     PropertyInfo myProp = el.GetType().GetRuntimeProperty(field);
-                    PropertyInfo myDestProp = sourceFields[field];
+                    PropertyInfo myDestProp = destProps[field];
                     // Fields that Elements lacks or cannot read are skipped silently.
                     if (myDestProp != null && myDestProp.CanWrite && myProp != null && myProp.CanRead)
                     {

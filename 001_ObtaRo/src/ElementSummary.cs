@@ -366,15 +366,15 @@ namespace ObtaRo
                 Elements el = data.ElementAt(0);
                 foreach (string name in list)
                 {
-                    var prop1 = el.GetType().GetRuntimeProperty(name);
-                    var prop2 = info[name];
-                    if (prop2 != null)
+                    var sourceProp = el.GetType().GetRuntimeProperty(name);
+                    var targetProp = info[name];
+                    if (targetProp != null)
                     {
                         // Values are copied only where both sides have a property of that name and
                         // it can be read and written; types must match or SetValue throws.
-                        if (prop2.CanWrite && prop1 != null && prop1.CanRead)
+                        if (targetProp.CanWrite && sourceProp != null && sourceProp.CanRead)
                         {
-                            prop2.SetValue(this, prop1.GetValue(el));
+                            targetProp.SetValue(this, sourceProp.GetValue(el));
                         }
                     }
                 }
@@ -446,7 +446,7 @@ namespace ObtaRo
         {
             // Group numbers 19 and 20 are the lanthanide and actinide rows (see Group), so a
             // filter on them does not switch to group mode.
-            GroupMode = filters.CurrentMode == Filters.Mode.Group && (int)filters.Setting < 19;
+            GroupMode = filters.CurrentMode == Filters.Mode.Group && (int)filters.Setting < (int)Classification.Period.Lanthanides;
 
             if (mode == Mode.Normal)
             {
@@ -695,7 +695,7 @@ namespace ObtaRo
         {
             // empty lets a caller choose what is shown when there is no value; null means the
             // translated "unknown".
-            string unknown = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
+            string presentation = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
             // The TemperatureMode name, lower-cased, picks the column, so it must match one of c,
             // k or f.
             string temp = GetProperty<string>("melting_" + mode.ToString().ToLower() + "_pres");
@@ -705,40 +705,40 @@ namespace ObtaRo
                 // throw.
                 if (sublimes.ToLower() == "true")
                 {
-                    unknown = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
+                    presentation = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
                 }
                 else
                 {
-                    unknown = temp;
+                    presentation = temp;
                 }
                 if (units)
                 {
-                    unknown += UserSettings.Instance.TempSymbol;
+                    presentation += UserSettings.Instance.TempSymbol;
                 }
             }
-            return unknown;
+            return presentation;
         }
 
         public string Boiling(TemperatureMode mode, string empty = null, bool units = true)
         {
-            string unknown = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
+            string presentation = (empty == null ? GC_XamarinLib.i18n.Translate("general.unknown") : empty);
             string temp = GetProperty<string>("boiling_" + mode.ToString().ToLower() + "_pres");
             if (!string.IsNullOrEmpty(temp))
             {
                 if (sublimes.ToLower() == "true")
                 {
-                    unknown = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
+                    presentation = GC_XamarinLib.i18n.Translate("preview.sublimes") + temp;
                 }
                 else
                 {
-                    unknown = temp;
+                    presentation = temp;
                 }
                 if (units)
                 {
-                    unknown += UserSettings.Instance.TempSymbol;
+                    presentation += UserSettings.Instance.TempSymbol;
                 }
             }
-            return unknown;
+            return presentation;
         }
     }
 }

@@ -27,10 +27,10 @@ namespace ObtaRo
 			// Each glossary row's body is a JSON object mapping each word to an object with
 			// "title" and "body".
 			List<Glossary> glossary = TorratiaData.Instance().Connection().Query<Glossary>("SELECT * FROM glossary");
-			foreach (Glossary allEntries in glossary)
+			foreach (Glossary row in glossary)
 			{
-				JObject entry = (JObject)JsonConvert.DeserializeObject(allEntries.body);
-				foreach (KeyValuePair<string, JToken> item in entry)
+				JObject words = (JObject)JsonConvert.DeserializeObject(row.body);
+				foreach (KeyValuePair<string, JToken> item in words)
 				{
 					string word = item.Key;
 

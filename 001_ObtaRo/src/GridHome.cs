@@ -36,9 +36,9 @@ namespace ObtaRo
             HeadingFont = headingFont;
             RegularFont = regularFont;
             LargeHeading = headingFont.WithSize (headingFont.FontSize * 1.4);
-            // isPhone is true only for phones running iOS, so the top offset of 20 applies there
+            // isIPhone is true only for phones running iOS, so the top offset of 20 applies there
             // and other devices use AppGeneral.TopIndent.
-            bool isPhone = (AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone && Device.OS == TargetPlatform.iOS);
+            bool isIPhone = (AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone && Device.OS == TargetPlatform.iOS);
 
             MainScreen = new RelativeLayout ();
             Children.Add (MainScreen, Constraint.Constant (0), Constraint.Constant (0),
@@ -57,7 +57,7 @@ namespace ObtaRo
                 Font = LargeHeading 
             };
             MainScreen.Children.Add (Title, Constraint.Constant (HorizontalIndent),
-                Constraint.Constant (isPhone ? 20 : AppGeneral.TopIndent)); 
+                Constraint.Constant (isIPhone ? 20 : AppGeneral.TopIndent)); 
 
             var crossButtonSize = LargeHeading.FontSize * 1.3;
             // The home cross appears only on phones, and its click handler casts Parent to
@@ -67,7 +67,7 @@ namespace ObtaRo
                 Cross.A11y = i18n.Translate ("buttons.home");
                 Cross.BackgroundColor = Color.Transparent;
                 MainScreen.Children.Add (Cross, RelativeConstraint.layout_align_parent_right(LargeHeading.FontSize, HorizontalIndent),
-                    Constraint.Constant (isPhone ? 20 : AppGeneral.TopIndent),
+                    Constraint.Constant (isIPhone ? 20 : AppGeneral.TopIndent),
                     Constraint.Constant (crossButtonSize), Constraint.Constant (crossButtonSize));
                     
                 Cross.Clicked += (sender, e) => 
@@ -242,7 +242,7 @@ namespace ObtaRo
                 elementsButton.A11yEnabled = false;
                 selectAllButton.A11yEnabled = false;
                 Table.A11yEnabled = false;
-                Table.OnUpdateAlly ();
+                Table.OnUpdateA11y ();
                 // The Closed handler is attached once, with the menu that is then reused.
                 FiltersMenu.Closed += () => {
                     Overlays.IsVisible = false;
@@ -252,7 +252,7 @@ namespace ObtaRo
                     elementsButton.A11yEnabled = true;
                     selectAllButton.A11yEnabled = true;
                     Table.A11yEnabled = true;
-                    Table.OnUpdateAlly();
+                    Table.OnUpdateA11y();
                     // The filter settings are applied again only after the menu closes, so changes
                     // made in the filter view take effect on close.
                     Table.ApplySettings (FilterSettings, true);

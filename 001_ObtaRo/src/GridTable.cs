@@ -33,7 +33,7 @@ namespace ObtaRo
 
         //	Events                  ------------------------------------------------------------------------------
         public event Action<int> RequestRowRedraw;
-        public event Action UpdateAlly;
+        public event Action UpdateA11y;
 
         //-----------------------------------------------------
         //	OnTableElementRowClicked()
@@ -77,15 +77,15 @@ namespace ObtaRo
         }
 
         //-----------------------------------------------------
-        //	OnUpdateAlly()
+        //	OnUpdateA11y()
         //-----------------------------------------------------
-        public void OnUpdateAlly()
+        public void OnUpdateA11y()
         {
-            // UpdateAlly is raised only when it has subscribers, so a table with no accessibility
+            // UpdateA11y is raised only when it has subscribers, so a table with no accessibility
             // handler is allowed.
-            if (UpdateAlly != null)
+            if (UpdateA11y != null)
             {
-                UpdateAlly();
+                UpdateA11y();
             }
         }
 

@@ -182,7 +182,7 @@ namespace ObtaRo
                     // Period values of 19 and up match on groupInt rather than period. Values
                     // below 19 are compared as text against the period column, for example 3
                     // matches "3".
-                    if (requiredPeriod >= 19)
+                    if (requiredPeriod >= (int)Classification.Period.Lanthanides)
                     {
                         // We need to do some special lookups for the f block elements.
                         FilteredElements = (from x in this.AllPossibleElements
@@ -379,21 +379,21 @@ namespace ObtaRo
             {
                 // Order by Zero should be treated as infinity.
                 this.ActiveElements = this.ActiveElements.OrderBy(x => {
-                    var velue = info.GetValue(x);
-                    if (velue.Equals(0.0f)) {
-                        velue = Single.PositiveInfinity;
+                    var value = info.GetValue(x);
+                    if (value.Equals(0.0f)) {
+                        value = Single.PositiveInfinity;
                     }
-                    return velue;
+                    return value;
                 }).ToList();
             }
             else
             {
                 this.ActiveElements = this.ActiveElements.OrderByDescending(x => {
-                    var velue = info.GetValue(x);
-                    if (velue.Equals(0.0f)) {
-                        velue = Single.NegativeInfinity;
+                    var value = info.GetValue(x);
+                    if (value.Equals(0.0f)) {
+                        value = Single.NegativeInfinity;
                     }
-                    return velue;
+                    return value;
                 }).ToList();
             }
         }

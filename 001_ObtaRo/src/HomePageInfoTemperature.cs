@@ -21,18 +21,18 @@ namespace ObtaRo
             double height = smallFont.FontSize * 2;
 
             //Key
-            var keyView = new RelativeLayout();
-            keyView.BackgroundColor = ElementWidget.ColourMatterStateSolid;
-            Children.Add(keyView,
+            var solidKey = new RelativeLayout();
+            solidKey.BackgroundColor = ElementWidget.ColourMatterStateSolid;
+            Children.Add(solidKey,
                 GC_XamarinLib.RelativeConstraint.layout_alignLeft(Title),
                 GC_XamarinLib.RelativeConstraint.layout_below(Title, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.solid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
-            Children.Add(labelKey,
-                GC_XamarinLib.RelativeConstraint.layout_toRightOf(keyView, Indent()),
-                GC_XamarinLib.RelativeConstraint.layout_alignTop(keyView),
+            var labelSolid = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.solid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelSolid,
+                GC_XamarinLib.RelativeConstraint.layout_toRightOf(solidKey, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(solidKey),
                 null,
                 Constraint.Constant(height));
 
@@ -40,12 +40,12 @@ namespace ObtaRo
             liquidKey.BackgroundColor = ElementWidget.ColourMatterStateLiquid;
             Children.Add(liquidKey,
                 Constraint.RelativeToParent(parent => parent.Width / 2),
-                GC_XamarinLib.RelativeConstraint.layout_alignTop(keyView),
+                GC_XamarinLib.RelativeConstraint.layout_alignTop(solidKey),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey2 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.liquid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
-            Children.Add(labelKey2,
+            var labelLiquid = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.liquid"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelLiquid,
                 GC_XamarinLib.RelativeConstraint.layout_toRightOf(liquidKey, Indent()),
                 GC_XamarinLib.RelativeConstraint.layout_alignTop(liquidKey),
                 null,
@@ -56,13 +56,13 @@ namespace ObtaRo
             // Gas and unknown form a second row below the solid and liquid row, giving a two by
             // two key.
             Children.Add(gasKey,
-                GC_XamarinLib.RelativeConstraint.layout_alignLeft(keyView),
-                GC_XamarinLib.RelativeConstraint.layout_below(keyView, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_alignLeft(solidKey),
+                GC_XamarinLib.RelativeConstraint.layout_below(solidKey, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey3 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.gas"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
-            Children.Add(labelKey3,
+            var labelGas = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.gas"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelGas,
                 GC_XamarinLib.RelativeConstraint.layout_toRightOf(gasKey, Indent()),
                 GC_XamarinLib.RelativeConstraint.layout_alignTop(gasKey),
                 null,
@@ -70,16 +70,16 @@ namespace ObtaRo
 
             var unknownKey = new RelativeLayout();
             unknownKey.BackgroundColor = ElementWidget.ColourMatterStateUnknown;
-            // This is placed below keyView rather than liquidKey; both rows line up only while
+            // This is placed below solidKey rather than liquidKey; both rows line up only while
             // every swatch has the same height.
             Children.Add(unknownKey,
                 Constraint.RelativeToParent(parent => parent.Width / 2),
-                GC_XamarinLib.RelativeConstraint.layout_below(keyView, Indent()),
+                GC_XamarinLib.RelativeConstraint.layout_below(solidKey, Indent()),
                 Constraint.Constant(height),
                 Constraint.Constant(height));
 
-            var labelKey4 = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.unknown"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
-            Children.Add(labelKey4,
+            var labelUnknown = new LabelPlus() { Text = GC_XamarinLib.i18n.Translate("preview.temperature.unknown"), Font = smallFont, TextColor = textColour, XAlign = TextAlignment.Start, YAlign = TextAlignment.Center };
+            Children.Add(labelUnknown,
                 GC_XamarinLib.RelativeConstraint.layout_toRightOf(unknownKey, Indent()),
                 GC_XamarinLib.RelativeConstraint.layout_alignTop(unknownKey),
                 null,

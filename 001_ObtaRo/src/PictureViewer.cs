@@ -64,15 +64,15 @@ namespace ObtaRo
 
                     // The details-view flag is cleared just for this page view and then put back,
                     // so the details state continues afterwards.
-                    var stuff = AnalyticsHelper.Instance.IsDetailsView();
-                    if (stuff) 
+                    var wasDetailsView = AnalyticsHelper.Instance.IsDetailsView();
+                    if (wasDetailsView) 
                     {
                         AnalyticsHelper.Instance.IsDetailsView(false);
                     }
                     
                     AnalyticsHelper.Instance.TrackItem("Image " + name, AnalyticsHelper.AnalyticsType.ViewPage);
 
-                    if (stuff) 
+                    if (wasDetailsView) 
                     {
                         AnalyticsHelper.Instance.IsDetailsView(true);
                     }

@@ -3,8 +3,7 @@ using Xamarin.Forms;
 namespace ObtaRo
 {
 	/// <summary>
-	/// These layouts add a bindable A11yEnabled flag that defaults to true. The shown code only
-	/// stores the flag and never reads it.
+	/// These layouts add a bindable A11yEnabled flag that defaults to true.
 	/// </summary>
 	public class RelativeLayoutA11y : RelativeLayout
 	{

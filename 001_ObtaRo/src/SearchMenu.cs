@@ -39,7 +39,7 @@ namespace ObtaRo
 				SearchIOS.Placeholder = i18n.Translate("menus.search.enterQuery");
 			}
 
-			Children.Add(Search != null ? (View)Search : (View)SearchIOS, Constraint.Constant(HorizontalIndent), Constraint.Constant(AppGeneral.TopIndent), RelativeConstraint.layout_match_parent_width(HorizontalIndent * 2), null);
+			Children.Add(Search != null ? (View)Search : SearchIOS, Constraint.Constant(HorizontalIndent), Constraint.Constant(AppGeneral.TopIndent), RelativeConstraint.layout_match_parent_width(HorizontalIndent * 2), null);
 
 			Font resultsFont			= regularFont.WithSize(regularFont.FontSize * 2);
 			// Row height is the doubled font size plus 10, e.g. a 16 font gives 32 + 10 = 42.

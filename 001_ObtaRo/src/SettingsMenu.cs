@@ -496,9 +496,7 @@ namespace ObtaRo
         {
             for (int i = 0; i <= NumberOfDisplayGroups; i++)
             {
-                UserMode function;
-                function = (UserMode)buttonMode[i, (int)level];
-                setDisplayOption(i, function);
+                setDisplayOption(i, buttonMode[i, (int)level]);
             }
         }
 

@@ -49,7 +49,7 @@ namespace ObtaRo
             double crossSize = controlSize * 1.4;
             // Phones get a narrow margin (10% of the usable width) and other devices a wide one
             // (40%). Both branches of the height choice give the same value.
-            int width = AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone ? (int)(AppGeneral.Instance.UsableWidth * 0.1) : (int)(AppGeneral.Instance.UsableWidth * 0.4);
+            int horizontalMargin = AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone ? (int)(AppGeneral.Instance.UsableWidth * 0.1) : (int)(AppGeneral.Instance.UsableWidth * 0.4);
             int height = AppGeneral.Instance.Device == AppGeneral.DeviceType.Phone ? AppGeneral.Instance.UsableHeight : AppGeneral.Instance.UsableHeight;
 
             BackgroundColor = Color.Transparent;
@@ -71,7 +71,7 @@ namespace ObtaRo
             Children.Add(underlay, Constraint.Constant(0), Constraint.Constant(0), RelativeConstraint.layout_match_parent_width(), RelativeConstraint.layout_match_parent_height());
             // Offset by half the margin and narrowed by the full margin, which centres the panel:
             // with a 400 margin on a 1000 width, it spans x 200 to 800.
-            Children.Add(content, Constraint.Constant(width / 2), Constraint.Constant(0), RelativeConstraint.layout_match_parent_width(width), Constraint.Constant(height));
+            Children.Add(content, Constraint.Constant(horizontalMargin / 2), Constraint.Constant(0), RelativeConstraint.layout_match_parent_width(horizontalMargin), Constraint.Constant(height));
 
 
             titleLabel = new LabelPlus {
@@ -100,7 +100,7 @@ namespace ObtaRo
             if (question != null) {
                 settingSwitch = new Switch();
                 settingSwitch.MinimumWidthRequest = 100;
-                content.Children.Add(settingSwitch, Constraint.Constant(BorderPadding), RelativeConstraint.layout_below(below, 20), Constraint.Constant(100));
+                content.Children.Add(settingSwitch, Constraint.Constant(BorderPadding), RelativeConstraint.layout_below(below, BorderPadding), Constraint.Constant(100));
                 questionLabel = new LabelPlus {
                     FontFamily = "MuseoSans-500",
                     FontSize = 16,
@@ -108,7 +108,7 @@ namespace ObtaRo
                     TextColor = Color.White,
                 };
 
-                content.Children.Add(questionLabel , RelativeConstraint.layout_toRightOf(settingSwitch, BorderPadding), RelativeConstraint.layout_below(below, 20));
+                content.Children.Add(questionLabel , RelativeConstraint.layout_toRightOf(settingSwitch, BorderPadding), RelativeConstraint.layout_below(below, BorderPadding));
                 below = questionLabel;
             }
             

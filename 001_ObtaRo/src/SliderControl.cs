@@ -29,7 +29,7 @@ namespace ObtaRo
 		private CancellationTokenSource CTS = null;
 		private bool AnimationsOn = true;
 		public Mode Mode;
-		private TempGroupHistory.Action? Persona;
+		private TempGroupHistory.Action? CurrentAction;
 
 		//cheeky event so that the main tempGroupHistory panel can close if the slider closes (due to another tab being pressed)
 		public event Action SliderHidden;
@@ -168,7 +168,7 @@ namespace ObtaRo
 
 			
 			
-			// Applies the labels and enabled state for the current mode; Persona is null at this
+			// Applies the labels and enabled state for the current mode; CurrentAction is null at this
 			// point, so the default case runs.
 			Update();
 		}
@@ -290,14 +290,14 @@ namespace ObtaRo
 		/// </summary>
 		public void SetType(TempGroupHistory.Action? type)
 		{
-			Persona = type;
+			CurrentAction = type;
 			Update();
 			CancelAndHideSlideValue();
 		}
 		public void Update()
 		{
 			bool enable = true;
-			switch (Persona) {
+			switch (CurrentAction) {
 				case TempGroupHistory.Action.Temp:
 					Title.Text = GC_XamarinLib.i18n.Translate("preview.temperature.temperature");
 					// Range ends are kelvin 0 and 6000 converted into the current unit, so they

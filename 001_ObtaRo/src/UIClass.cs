@@ -14,13 +14,13 @@ namespace ObtaRo
 
 		public TrendsPhone(Color textColour, Font headingFont, Font buttonFont)
 		{
-			Label l1 = new LabelPlus
+			Label headingLabel = new LabelPlus
 			{
 				Text = GC_XamarinLib.i18n.Translate("preview.trends"),
 				Font = headingFont,
 				TextColor = textColour
 			};
-			Children.Add(l1,
+			Children.Add(headingLabel,
 				Constraint.Constant(0),
 				Constraint.Constant(0)
 			);
@@ -30,7 +30,7 @@ namespace ObtaRo
 			// rest of that row align to its top.
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel, 5),
 						 ButtonWidth()
 						 );
 
@@ -101,13 +101,13 @@ namespace ObtaRo
 
 		public PeriodsPhone(Color textColour, Font headingFont, Font buttonFont)
 		{
-			Label l1 = new LabelPlus
+			Label headingLabel = new LabelPlus
 			{
 				Text = GC_XamarinLib.i18n.Translate("preview.periods"),
 				Font = headingFont,
 				TextColor = textColour
 			};
-			Children.Add(l1,
+			Children.Add(headingLabel,
 				Constraint.Constant(0),
 				Constraint.Constant(0)
 			);
@@ -118,7 +118,7 @@ namespace ObtaRo
 			b1.A11y = GC_XamarinLib.i18n.Translate("factbox.period") + " 1";
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel, 5),
 						 ButtonWidth()
 						 );
 
@@ -214,13 +214,13 @@ namespace ObtaRo
 			// Must be set before any button is added, because the width constraint reads this
 			// field each time layout runs.
 			hasMetalloids = metalloids;
-			Label l1 = new LabelPlus
+			Label headingLabel = new LabelPlus
 			{
 				Text = GC_XamarinLib.i18n.Translate("general.classification"),
 				Font = headingFont,
 				TextColor = textColour
 			};
-			Children.Add(l1,
+			Children.Add(headingLabel,
 				Constraint.Constant(0),
 				Constraint.Constant(0)
 			);
@@ -228,7 +228,7 @@ namespace ObtaRo
 			SelectorButton b1 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.metal"), textColour, buttonFont, Classification.Metal.Metal);
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel, 5),
 						 ButtonWidth()
 						 );
 
@@ -237,7 +237,7 @@ namespace ObtaRo
 			// long as the gap stays 5.
 			Children.Add(b2,
 						 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b1, 2),
-						 GC_XamarinLib.RelativeConstraint.layout_below(l1,5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel,5),
 						 ButtonWidth()
 						 );
 
@@ -249,7 +249,7 @@ namespace ObtaRo
 				SelectorButton b3 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.metalloids"), textColour, buttonFont, Classification.Metal.Metalloids);
 				Children.Add(b3,
 							 GC_XamarinLib.RelativeConstraint.layout_toRightOf(b2, 2),
-							 GC_XamarinLib.RelativeConstraint.layout_below(l1,5),
+							 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel,5),
 							 ButtonWidth()
 							 );
 				RadioGroup = new RadioGroup(true, b1, b2, b3);
@@ -273,13 +273,13 @@ namespace ObtaRo
 		
 		public TempGroupHistoryPhone(Color textColour, Font headingFont, Font buttonFont)
 		{
-			Label l1 = new LabelPlus
+			Label headingLabel = new LabelPlus
 			{
 				Text = GC_XamarinLib.i18n.Translate("preview.temperature.temperature") +" / "+ GC_XamarinLib.i18n.Translate("panel.history"),
 				Font = headingFont,
 				TextColor = textColour
 			};
-			Children.Add(l1,Constraint.Constant(0),Constraint.Constant(0));
+			Children.Add(headingLabel,Constraint.Constant(0),Constraint.Constant(0));
 
 			SelectorButton b1 = new SelectorButton(GC_XamarinLib.i18n.Translate("preview.temperature.temperature"), textColour, buttonFont, TempGroupHistory.Action.Temp);
 			// Named b3 but placed second; it sits right of b1 with a 2-unit gap.
@@ -287,7 +287,7 @@ namespace ObtaRo
 
 			Children.Add(b1,
 						 Constraint.Constant(0),
-						 GC_XamarinLib.RelativeConstraint.layout_below(l1, 5),
+						 GC_XamarinLib.RelativeConstraint.layout_below(headingLabel, 5),
 						 ButtonWidth()
 						 );
 			

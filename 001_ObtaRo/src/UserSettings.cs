@@ -279,7 +279,7 @@ namespace ObtaRo
 		/// <value>The size of the detal view.</value>
 		public DetailViewInner.GridSize DetailViewSize {
 			get {
-                return (DetailViewInner.GridSize)this.ReadEnumSetting<DetailViewInner.GridSize>("detailViewSize");
+                return this.ReadEnumSetting<DetailViewInner.GridSize>("detailViewSize");
             }
 			set {
 				this.WriteEnumSetting<DetailViewInner.GridSize>("detailViewSize", value);

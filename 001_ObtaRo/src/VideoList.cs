@@ -147,8 +147,8 @@ namespace ObtaRo
 
 			// An empty layout placed under the credit line adds 3 * TopIndent of scrollable space
 			// at the end.
-			RelativeLayout spacerLabel = new RelativeLayout();
-			content.Children.Add(spacerLabel,
+			RelativeLayout spacer = new RelativeLayout();
+			content.Children.Add(spacer,
 			 	null,
 				RelativeConstraint.layout_below(periodicVideosLink, 3 * AppGeneral.TopIndent));
 

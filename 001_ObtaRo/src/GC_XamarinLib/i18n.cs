@@ -137,9 +137,9 @@ namespace GC_XamarinLib
         /// A dotted key walks nested objects. For example, "menu.file.open" reads
         /// langRes["menu"]["file"]["open"].
         /// </summary>
-        private string getJsonKey(string value)
+        private string getJsonKey(string key)
         {
-            string[] bits = value.Split('.');
+            string[] bits = key.Split('.');
             JObject current = null;
 
             for (int i = 0; i < (bits.Length - 1); i++)
