@@ -28,7 +28,7 @@ namespace ObtaRo.Android
     {
         protected override void Dispose(bool disposing)
         {
-            // Title controls have Hide attached in makeTitle, so it is detached here. The
+            // Title controls have ToggleVisibility attached in makeTitle, so it is detached here. The
             // element's back-reference to this renderer is cleared before the element is disposed.
             if(disposing) {
                 if (layout != null) {
@@ -57,7 +57,7 @@ namespace ObtaRo.Android
                 // titleControls is set at field declaration and never reassigned before this
                 // point, so it is not null here.
                 foreach (View v in titleControls) {
-                    v.Click -= Hide;
+                    v.Click -= ToggleVisibility;
                 }
                 titleControls.Clear();
                 titleControls = null;
@@ -252,15 +252,15 @@ namespace ObtaRo.Android
             // Folding by tap is wired only when Expand is set. ToggleShown can still fold the
             // table from code.
             if(ct.Expand) {
-                 titleView.Click += Hide;
-                hd.Click += Hide;
+                 titleView.Click += ToggleVisibility;
+                hd.Click += ToggleVisibility;
             }
         }
 
         public void ToggleShown()
         {
             try {
-                Hide(null, null);
+                ToggleVisibility(null, null);
             } catch (Exception) {AppGeneral.ConsoleOutS("Exception during ToggleShown");}
         }
 
@@ -268,7 +268,7 @@ namespace ObtaRo.Android
         /// Each overlay's visibility is flipped together with the table. Overlays are not children
         /// of the table, so hiding the table alone would leave them showing.
         /// </summary>
-        private void Hide(object sender, EventArgs e)
+        private void ToggleVisibility(object sender, EventArgs e)
         {
             try {
                 table.Visibility = (table.Visibility == ViewStates.Visible) ? ViewStates.Gone : ViewStates.Visible;
@@ -317,7 +317,7 @@ namespace ObtaRo.Android
                 top += (int)(ctb.Contents.Padding * factor);
                 int left = 0;
                 for (int col = 0; col < tr.ChildCount; col++) {
-                    View tc = (View) tr.GetChildAt(col);
+                    View tc = tr.GetChildAt(col);
                     if (tc != null) {
                         if(tc == pc.Anchor) break;
                         left += tc.MeasuredWidth + (int)(ctb.Contents.Padding * 2 * factor);
@@ -383,7 +383,7 @@ namespace ObtaRo.Android
                         if(v != null) {
                             // A width or height of -1 means wrap content. Any other value is
                             // scaled by factor.
-                            lpcp = new TableRow.LayoutParams((cell.Width == -1 ? LinearLayout.LayoutParams.WrapContent : (int)(cell.Width * factor)), (cell.Height == -1 ? LinearLayout.LayoutParams.WrapContent : (int)(cell.Height * factor)));
+                            lpcp = new TableRow.LayoutParams((cell.Width == CustomTable.AutoSize ? LinearLayout.LayoutParams.WrapContent : (int)(cell.Width * factor)), (cell.Height == CustomTable.AutoSize ? LinearLayout.LayoutParams.WrapContent : (int)(cell.Height * factor)));
   						    // Text cells always get the cell width and wrap their height, whatever
   						    // the height setting.
   						    if(v is TextView) lpcp = new TableRow.LayoutParams((int)(cell.Width * factor), TableRow.LayoutParams.WrapContent);
@@ -391,10 +391,10 @@ namespace ObtaRo.Android
                             lpcp.Column = col;
                             // The assignments below replace one another rather than combining.
                             // When VCentre is set, its branch decides the final gravity.
-                            if((cell.Content.HCentre && !(v is TextView))) ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.CenterHorizontal;
+                            if((cell.Content.HCentre && !(v is TextView))) lpcp.Gravity = GravityFlags.CenterHorizontal;
                             if(cell.Content.VCentre) {
-                                if(cell.Content.HCentre) ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.Center;
-                                else ((TableRow.LayoutParams)lpcp).Gravity = GravityFlags.CenterVertical;
+                                if(cell.Content.HCentre) lpcp.Gravity = GravityFlags.Center;
+                                else lpcp.Gravity = GravityFlags.CenterVertical;
                             }
 							cell._Platform = v;
                             lpcp.SetMargins(gap, top, gap, gap);
@@ -411,7 +411,7 @@ namespace ObtaRo.Android
                     }
 
                     if (v2 != null) {
-                        plvcp = new RelativeLayout.LayoutParams((placed.Width == -1 ? RelativeLayout.LayoutParams.WrapContent : (int)(placed.Width * factor)), (placed.Height == -1 ? RelativeLayout.LayoutParams.WrapContent : (int)(placed.Height * factor)));
+                        plvcp = new RelativeLayout.LayoutParams((placed.Width == CustomTable.AutoSize ? RelativeLayout.LayoutParams.WrapContent : (int)(placed.Width * factor)), (placed.Height == CustomTable.AutoSize ? RelativeLayout.LayoutParams.WrapContent : (int)(placed.Height * factor)));
                         placed._Platform = v2;
                         plvcp.SetMargins(gap, top, gap, gap);
                         // The overlay is first aligned to the placeholder. updateView later sets
@@ -465,21 +465,20 @@ namespace ObtaRo.Android
                     ControlledUnderlineSpan uls = new ControlledUnderlineSpan(li.Underline);
                     global::Android.Text.SpannableStringBuilder ssb = new global::Android.Text.SpannableStringBuilder(tcv.TextFormatted);
                     int start = 0;
-                    int end = ssb.Length();
-                    // end is used as a length. With no UnderlineItem the whole text is underlined;
-                    // otherwise only the first occurrence of that substring is.
+                    int length = ssb.Length();
+                    // With no UnderlineItem the whole text is underlined; otherwise only the first
+                    // occurrence of that substring is.
                     if(li.UnderlineItem != null) {
                         start = tcv.Text.IndexOf(li.UnderlineItem);
-                        end = li.UnderlineItem.Length;
+                        length = li.UnderlineItem.Length;
                     }
-                    ssb.SetSpan(uls, start, start + end, global::Android.Text.SpanTypes.InclusiveInclusive);
+                    ssb.SetSpan(uls, start, start + length, global::Android.Text.SpanTypes.InclusiveInclusive);
                     tcv.TextFormatted = ssb;
                 }
                 v = tcv;
             } else if(contents.Content is CustomTable.XFItem) {
                 CustomTable.XFItem xf = (CustomTable.XFItem)contents.Content;
-                IVisualElementRenderer cv = RendererFactory.GetRenderer(xf.XFControl);
-                v = (View)cv;
+                v = (View)RendererFactory.GetRenderer(xf.XFControl);
                 xf.XFControl.HeightRequest = contents.Height;
                 xf.XFControl.WidthRequest = contents.Width;
             } else if(contents.Content is CustomTable.ImgItem) {

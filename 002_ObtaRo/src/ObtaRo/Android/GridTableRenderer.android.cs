@@ -69,7 +69,7 @@ namespace ObtaRo.Android
                 RegularFont = element.RegularFont.ToTypeface();
                 // Text is drawn at one and a half times the scaled size of the element font, so a
                 // 14 sp font draws at 21 sp.
-                RegularFontSize = (float)element.RegularFont.ToScaledPixel() * 1.5f;
+                RegularFontSize = element.RegularFont.ToScaledPixel() * 1.5f;
                 TextColour = element.TextColour.ToAndroid();
                 // The sort arrow is three quarters of the text size, so 21 sp text gives an arrow
                 // 15 pixels wide.
@@ -543,13 +543,13 @@ namespace ObtaRo.Android
                 }
 
                 // Cell border to the right of each column, done here so it goes over the top of other controls.
-                LinearLayout lll = new LinearLayout(ctxt);
-                lll.SetBackgroundColor(AppGeneral.GridTableDividerColour.ToAndroid());
+                LinearLayout columnDivider = new LinearLayout(ctxt);
+                columnDivider.SetBackgroundColor(AppGeneral.GridTableDividerColour.ToAndroid());
                 RelativeLayout.LayoutParams rlp = new RelativeLayout.LayoutParams(1, LayoutParams.MatchParent);
                 rlp.AddRule(LayoutRules.AlignParentRight);
                 rlp.AddRule(LayoutRules.AlignParentTop);
-                lll.LayoutParameters = rlp;
-                container.AddView(lll);
+                columnDivider.LayoutParameters = rlp;
+                container.AddView(columnDivider);
 
                 return container;
             }

@@ -117,9 +117,7 @@ namespace ObtaRo.Android
 
 		int ConvertPixelsToDp (float pixelValue)
 		{
-			int dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-
-			return dp;
+			return (int)((pixelValue) / Resources.DisplayMetrics.Density);
 		}
 
 		/// <summary>

@@ -39,8 +39,8 @@ namespace ObtaRo.Android
                 // changes come through the event below.
                 HandleChangeBorderColour(ElementExplorer.BorderColour);
 
-                double outerWidth = (float)TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)element.OurWidth, Context.Resources.DisplayMetrics);
-                double outerHeight = (float)TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)element.OurHeight, Context.Resources.DisplayMetrics);
+                double outerWidth = TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)element.OurWidth, Context.Resources.DisplayMetrics);
+                double outerHeight = TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)element.OurHeight, Context.Resources.DisplayMetrics);
 
 
                 // The margin is a twentieth of the width on each side. With an outer width of 600
@@ -50,13 +50,13 @@ namespace ObtaRo.Android
                 double spacing = Math.Round(outerWidth / 60);
                 // Eighteen group columns share the inner width with 17 gaps. Using the numbers
                 // above, the spacing is 10, so each cell is (540 − 170) / 18, about 20.6 pixels.
-                float eachCellWidth = (float)((innerWidth - 17 * spacing) / 18);
+                float eachCellWidth = (float)((innerWidth - 17 * spacing) / PeriodicTableHelper.GroupMax);
 
                 double innerHeight = outerHeight - 2 * unit;
                 double spacingV = Math.Round(outerHeight / 60);
                 // Nine rows fit vertically, the last two holding the separated lanthanide and
                 // actinide series. Eight gaps sit between them.
-                float eachCellHeight = (float)((innerHeight - 8 * spacingV) / 9);
+                float eachCellHeight = (float)((innerHeight - 8 * spacingV) / PeriodicTableHelper.PeriodMax);
 
                 foreach (int i in PeriodicTableHelper.Instance.getAllAtomicNumbers())
                 {

@@ -58,13 +58,13 @@ namespace ObtaRo.Android
                 {
                     // Converts pixels to density-independent units by dividing by DensityDpi/160.
                     // At 480 dpi the factor is 3, so x = 300 px becomes 100.
-                    periodTable.OnTouched(new Point(e.GetX() / ((int)(int)metrics.DensityDpi / 160f), e.GetY() / ((int)(int)metrics.DensityDpi / 160f)));
+                    periodTable.OnTouched(new Point(e.GetX() / ((int)metrics.DensityDpi / 160f), e.GetY() / ((int)metrics.DensityDpi / 160f)));
                 }
             }
 
             if (ddc)
             {
-                periodTable.OnDoubleTapped(new Point(e.GetX() / ((int)(int)metrics.DensityDpi / 160f), e.GetY() / ((int)(int)metrics.DensityDpi / 160f)));
+                periodTable.OnDoubleTapped(new Point(e.GetX() / ((int)metrics.DensityDpi / 160f), e.GetY() / ((int)metrics.DensityDpi / 160f)));
             }
 
             // Consuming every event keeps Move and Up events arriving.

@@ -215,7 +215,7 @@ namespace ObtaRo.Android
 
             try
             {
-                global::Android.Net.Uri ringtoneUri = global::Android.Net.Uri.Parse(url);
+                global::Android.Net.Uri streamUri = global::Android.Net.Uri.Parse(url);
                 Url = url;
                 Player = new MediaPlayer();
 
@@ -228,7 +228,7 @@ namespace ObtaRo.Android
                 Player.SetAudioStreamType(global::Android.Media.Stream.Music);
 
                 // Set the data source to the remote URL
-                Player.SetDataSource(context, ringtoneUri);
+                Player.SetDataSource(context, streamUri);
 
                 // Give entirely to buffering. When done we handle what to do next
                 Player.PrepareAsync();
@@ -452,7 +452,7 @@ namespace ObtaRo.Android
                     return false;
                 }
 
-                global::Android.Widget.ProgressBar bar = (global::Android.Widget.ProgressBar)FindViewById<SeekBar>((int)ViewIds.AudioPlayerProgress);
+                global::Android.Widget.ProgressBar bar = FindViewById<SeekBar>((int)ViewIds.AudioPlayerProgress);
 
                 float progress = GetProgress();
                 float buffered = GetBufferedAmount();

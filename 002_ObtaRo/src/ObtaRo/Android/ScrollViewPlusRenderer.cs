@@ -36,7 +36,7 @@ namespace ObtaRo.Android
                     float bottomOfElement = (float)(topOfElement + view.Height);
 
                     float topOfScrollView = nativeControl.ScrollY;
-                    float bottomOfScrollView = (float)(topOfScrollView + nativeControl.Height);
+                    float bottomOfScrollView = topOfScrollView + nativeControl.Height;
 
                     if (topOfElement < topOfScrollView)
                     {
@@ -208,14 +208,13 @@ namespace ObtaRo.Android
                 return;
             }
 
-            var scrollView = this;
             var scrollViewPlus = (ScrollViewPlus)Element;
 
             if (e.PropertyName == ScrollViewPlus.ShowVerticalScrollBarProperty.PropertyName)
             {
                 // Fading is disabled when the bar is meant to be shown, so it stays visible;
                 // otherwise it fades out.
-                scrollView.ScrollbarFadingEnabled = !scrollViewPlus.ShowVerticalScrollBar;
+                ScrollbarFadingEnabled = !scrollViewPlus.ShowVerticalScrollBar;
             }
         }
     }

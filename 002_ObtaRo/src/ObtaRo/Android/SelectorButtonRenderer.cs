@@ -10,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using AView = Android.Widget.Button;
 
 [assembly: ExportRenderer(typeof(ObtaRo.SelectorButton), typeof(ObtaRo.Android.SelectorButtonRenderer))]
 
@@ -56,7 +55,7 @@ namespace ObtaRo.Android
         {
             base.OnSizeChanged(w, h, oldw, oldh);
 
-            var button = (AView)Control;
+            var button = Control;
             var element = (SelectorButton)Element;
             if (w != oldw || h != oldh)
             {
@@ -106,7 +105,7 @@ namespace ObtaRo.Android
             // Property changes can arrive after the renderer is detached.
             if (Element == null || Control == null) return;
 
-            var button = (AView)Control;
+            var button = Control;
             var element = (SelectorButton)Element;
             if (e.PropertyName == AbsoluteLayout.BackgroundColorProperty.PropertyName ||
             e.PropertyName == Button.BorderColorProperty.PropertyName ||
@@ -244,8 +243,7 @@ namespace ObtaRo.Android
 
             if (bg != null)
             {
-                var source = await new FileImageSourceHandler().LoadImageAsync(element.Image, button.Context);
-                OriginalBg = source;
+                OriginalBg = await new FileImageSourceHandler().LoadImageAsync(element.Image, button.Context);
             }
 
             Drawable normalState;
@@ -254,16 +252,16 @@ namespace ObtaRo.Android
             {
                 var bitmap = Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
                 bitmap.EraseColor(element.BackgroundColor.ToAndroid());
-                var bitmap2 = Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
-                bitmap2.EraseColor(element.BackgroundColor.ToAndroid());
+                var pressedBitmap = Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
+                pressedBitmap.EraseColor(element.BackgroundColor.ToAndroid());
 
                 // Fits the image into the button less 4 px per side, keeping its aspect ratio.
                 // With a 208x108 button and a 100x100 image, min(2.0, 1.0) = 1.0, so the image is
                 // drawn at (54, 4).
-                double hRatio = w - 8.0f;
-                double vRatio = h - 8.0f;
+                double availableWidth = w - 8.0f;
+                double availableHeight = h - 8.0f;
 
-                var ratio = System.Math.Min(hRatio / OriginalBg.Width, vRatio / OriginalBg.Height);
+                var ratio = System.Math.Min(availableWidth / OriginalBg.Width, availableHeight / OriginalBg.Height);
 
                 var scaled = Bitmap.CreateScaledBitmap(OriginalBg, (int)(OriginalBg.Width * ratio), (int)(OriginalBg.Height * ratio), false);
 
@@ -274,14 +272,14 @@ namespace ObtaRo.Android
                 normalState = new BitmapDrawable(bitmap);
 
 
-                var canvas2 = new global::Android.Graphics.Canvas(bitmap2);
-                var paint2 = new global::Android.Graphics.Paint(PaintFlags.FilterBitmap);
+                var pressedCanvas = new global::Android.Graphics.Canvas(pressedBitmap);
+                var pressedPaint = new global::Android.Graphics.Paint(PaintFlags.FilterBitmap);
                 // Multiplies each channel by gray, roughly halving it, for the darker pressed
                 // look.
-                paint2.SetColorFilter(new LightingColorFilter(Xamarin.Forms.Color.Gray.ToAndroid(), 1));
-                canvas2.DrawBitmap(scaled, (w - scaled.Width) / 2, (h - scaled.Height) / 2, paint2);
+                pressedPaint.SetColorFilter(new LightingColorFilter(Xamarin.Forms.Color.Gray.ToAndroid(), 1));
+                pressedCanvas.DrawBitmap(scaled, (w - scaled.Width) / 2, (h - scaled.Height) / 2, pressedPaint);
 
-                pressedState = new BitmapDrawable(bitmap2);
+                pressedState = new BitmapDrawable(pressedBitmap);
 
                 // Once the bitmap is cached in OriginalBg, later calls build from the cache
                 // instead of reloading.

@@ -17,8 +17,8 @@ namespace ObtaRo.Android
         private const int NONE = 0;
         private const int SWIPE = 1;
         private int mode;
-        private float startY;
-        private float stopY;
+        private float startX;
+        private float stopX;
         private const int TRESHOLD = 100;
 
         public SwipeScroll(Context ctxt) : base(ctxt)
@@ -35,16 +35,15 @@ namespace ObtaRo.Android
                     //will intercept any scrolling
                     mode = SWIPE;
                     // Index 1 is the second pointer, which exists whenever PointerDown fires.
-                    startY = touch.GetX(1);
+                    startX = touch.GetX(1);
                     break;
                 case MotionEventActions.PointerUp:
-                    mode = NONE;
                     mode = NONE;
                     break;
                 case MotionEventActions.Move:
                     if (mode == SWIPE)
                     {
-                        stopY = touch.GetX(1);
+                        stopX = touch.GetX(1);
                     }
 
                     break;

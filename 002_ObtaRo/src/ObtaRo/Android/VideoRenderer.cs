@@ -54,16 +54,16 @@ namespace ObtaRo.Android
                 // the button's parameters are resolved.
                 Thumbnail.Id = (int)ViewIds.VideoThumbnail;
 
-                global::Android.Widget.RelativeLayout.LayoutParams subtitleParams = new global::Android.Widget.RelativeLayout.LayoutParams(
+                global::Android.Widget.RelativeLayout.LayoutParams thumbnailParams = new global::Android.Widget.RelativeLayout.LayoutParams(
                     global::Android.Widget.LinearLayout.LayoutParams.MatchParent,
                     global::Android.Widget.LinearLayout.LayoutParams.MatchParent);
 
                 // The 2 pixel margin lets the white layout background show as a thin frame around
                 // the black thumbnail.
-                subtitleParams.SetMargins(2, 2, 2, 2);
-                subtitleParams.AddRule(LayoutRules.AlignParentTop);
-                subtitleParams.AddRule(LayoutRules.AlignParentLeft);
-                Thumbnail.LayoutParameters = subtitleParams;
+                thumbnailParams.SetMargins(2, 2, 2, 2);
+                thumbnailParams.AddRule(LayoutRules.AlignParentTop);
+                thumbnailParams.AddRule(LayoutRules.AlignParentLeft);
+                Thumbnail.LayoutParameters = thumbnailParams;
                 layout.AddView(Thumbnail);
 
                 WebSettings webSettings = Thumbnail.Settings;
