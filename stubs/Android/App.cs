@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls.
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls. Nothing is drawn;
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls. Nothing is drawn;
 // colours, sizes and settings are kept.
 using System;
 using System.Collections.Generic;

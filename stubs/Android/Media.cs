@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls. The player plays
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls. The player plays
 // nothing; it keeps position, duration and playing state on the UI loop's clock.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android (no Android on this machine): only what 002 calls.
+// Stand-in for Xamarin.Forms.Platform.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls.
 // Renderers get their element, its property changes and its size in pixels; nothing is drawn.
 using System;
 using System.ComponentModel;

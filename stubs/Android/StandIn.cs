@@ -1,4 +1,4 @@
-// Stand-in for the Android host (no Android on this machine): the OS's part that 002 relies on
+// Stand-in for the Android host (no Android on this machine): the OS's part that the Android head relies on
 // (one UI thread with a clock, the device, the app's files) and what start/ and the tests use to drive it.
 using System;
 using System.Collections.Generic;

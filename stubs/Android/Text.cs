@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls. Spanned text is a
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls. Spanned text is a
 // string with a list of spans; nothing is drawn.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls. Views keep the
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls. Views keep the
 // state the app reads back (ids, sizes, visibility, text, scroll) and draw nothing.
 using System;
 using System.Collections.Generic;

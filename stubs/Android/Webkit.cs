@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (no Android on this machine): only what 002 calls. The web view shows
+// Stand-in for Mono.Android (no Android on this machine): only what the Android head (ObtaRo.Android) calls. The web view shows
 // nothing; it keeps what it was asked to load.
 using Android.Content;
 

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android and AndroidX (no Android on this machine): only what 002 calls.
+// Stand-in for Mono.Android and AndroidX (no Android on this machine): only what the Android head (ObtaRo.Android) calls.
 // Widgets keep their state (text, images, progress, rows) and draw nothing.
 using System;
 using System.Collections.Generic;
